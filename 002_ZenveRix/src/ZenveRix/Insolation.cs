@@ -1,0 +1,462 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.Attributes;
+using System.Windows.Media.Imaging;
+using Autodesk.Revit.UI.Events;
+
+
+namespace ZenveRix
+{
+    /// <summary>
+    /// Process-wide shared state for the add-in: icons, the panel, the current model and the
+    /// scales. Every field is static, so it outlives any single document or view.
+    /// </summary>
+    class Resourse
+    {
+        public static VFont font;
+        public static InsolPanel info;
+        public static BitmapImage CLOSE_WIN;
+        public static BitmapImage SHOW;
+        public static BitmapImage HIDE;
+        public static BitmapImage POPUP;
+        /// <summary>
+        /// Each icon dictionary maps true to the normal image and false to the "_tr" variant.
+        /// LoadRes uses Add, so calling it twice throws on the duplicate key.
+        /// </summary>
+        public static Dictionary <Boolean, BitmapImage> SEL_OBJ = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> SEL_FACES = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> FONT_UP = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> FONT_DOWN = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> DGRM = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> INSOLATE = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> SAVECALC = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> OPENCALC = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> DELETECALC = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> STOP = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> DEL_EDGE = new Dictionary<bool, BitmapImage>();
+        public static Dictionary<Boolean, BitmapImage> INVIS_EDGE = new Dictionary<bool, BitmapImage>();
+        public static Model model;
+        public static List<ColorScale> SCALES;
+    }
+
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)]
+    public class Insolation : IExternalApplication
+    {
+        string m_ClassName = "CalcInsolBldg";
+        string m_Version = "2020";
+        string m_AssemblyPath = typeof(Insolation).Assembly.Location;
+        string m_AssemblyDirectory = System.IO.Path.GetDirectoryName(typeof(Insolation).Assembly.Location);
+        static Boolean isFree = true;
+
+        public Result OnShutdown(UIControlledApplication application)
+        {
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// Every button runs ZenveRix.Insolation_Command. Only the id, caption, icon and availability
+        /// class differ, and the id keeps the PushButtonData names unique.
+        /// </summary>
+        public RibbonItem CreateButton(RibbonPanel plugins_manager_panel, int id, string m_ButtonName, string pathIco, string commandAvail)
+        {
+            PushButtonData btnData = new PushButtonData(
+                string.Format("{0}.PushButtonData.{1}", m_ClassName, id),
+                m_ButtonName,
+                typeof(Insolation).Assembly.Location,
+                string.Format("{0}.{1}", "ZenveRix", "Insolation_Command"))
+            {
+                Image = (System.Windows.Media.ImageSource)Module1.GetIcon(System.IO.Path.Combine(m_AssemblyDirectory, pathIco)),
+                LargeImage = (System.Windows.Media.ImageSource)Module1.GetIcon(System.IO.Path.Combine(m_AssemblyDirectory, pathIco))
+            };
+            // Revit resolves this class by name from the assembly, so commandAvail must name a
+            // public IExternalCommandAvailability type in the ZenveRix namespace.
+            btnData.AvailabilityClassName = string.Format("{0}.{1}", "ZenveRix", commandAvail);
+            GC.KeepAlive(this);
+            return plugins_manager_panel.AddItem(btnData);
+        }
+
+        
+
+        /// <summary>
+        /// Runs on every view switch and rebuilds all per-view state. It assumes ActiveUIDocument
+        /// is non-null, so reaching it with no open document throws NullReferenceException.
+        /// </summary>
+        public void OnViewActivated(object sender, ViewActivatedEventArgs e)  
+        {
+            UIApplication uiapp = (UIApplication)sender;
+            Document document = uiapp.ActiveUIDocument.Document;
+            // A model type of 2 switches the panel into its generalized mode; every other value
+            // switches it off.
+            Byte b = AnalyticalViewEntityManager.GetModelTypeProperty(document.ActiveView) == 2 ? (byte)1: (byte)0;
+            Resourse.info.VisibleGeneralized(b != 0);
+            
+            // This GUID is also used by the availability check and the visibility handler. It must
+            // stay identical in all three places, or they stop referring to the same pane.
+            Guid guid = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
+            DockablePaneId dpId = new DockablePaneId(guid);
+            ((UIApplication)sender).GetDockablePane(dpId).Hide();
+
+            String tl = document.ActiveView.SunAndShadowSettings.ProjectLocationName;
+            double l = document.ActiveView.SunAndShadowSettings.Latitude;
+            Resourse.info.SetProjLocations(l, tl);
+
+
+            // The old model is released before a new one is built for the new document and view,
+            // so the two never coexist.
+            if (Resourse.model!=null&&Resourse.model is IDisposable) 
+            {
+                ((IDisposable)Resourse.model).Dispose();
+            }
+
+           
+
+            Resourse.model = new Model(document, uiapp, Resourse.font, Resourse.info);
+            Resourse.model.TestСomputerСharacteristics();
+
+            // The panel reaches the model only through this handler and ExternalEvent, so model
+            // work runs in Revit's API context instead of on the WPF thread.
+            RequestHandler handler = new RequestHandler();
+            handler.Model = Resourse.model;
+
+            ExternalEvent exEvent = ExternalEvent.Create(handler);
+
+
+            Resourse.info.SetRequest(handler, exEvent);
+            
+
+            // The panel's reset comes last, after the new request and handler are in place.
+            Resourse.info.ToDefault();
+
+        }
+        public void OnDockableFrameVisibilityChanged(object sender, DockableFrameVisibilityChangedEventArgs e) 
+        {
+            Boolean isShown = true;
+            UIApplication uiapp = (UIApplication)sender;
+            Guid guid = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
+            DockablePaneId dpId = new DockablePaneId(guid);
+            // Resets the panel only when the pane becomes shown; hiding it leaves the panel state
+            // as it is.
+            if (uiapp.GetDockablePane(dpId).IsShown() == isShown)
+            {
+                Resourse.info.ToDefault();
+            }
+        }
+
+        
+
+        public void ControlledApplication_ApplicationInitialized(object sender, Autodesk.Revit.DB.Events.ApplicationInitializedEventArgs e)
+        {
+        }
+
+       
+
+        /// <summary>
+        /// path is relative to the assembly folder and joined with a backslash, so every icon file
+        /// listed below must exist there. BitmapImage loads on EndInit by default, so a missing
+        /// file throws here.
+        /// </summary>
+        public void LoadRes(string path) 
+        {
+            Resourse.CLOSE_WIN = new BitmapImage();
+            Resourse.CLOSE_WIN.BeginInit();
+            string img3 = path + "\\close_win.png";
+            Resourse.CLOSE_WIN.UriSource = new Uri(
+              System.IO.Path.Combine(m_AssemblyDirectory,img3));
+            Resourse.CLOSE_WIN.EndInit();
+
+
+            Resourse.POPUP = new BitmapImage();
+            Resourse.POPUP.BeginInit();
+            img3 = path + "\\popup.png";
+            Resourse.POPUP.UriSource = new Uri(
+              System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            Resourse.POPUP.EndInit();
+
+
+            Resourse.SHOW = new BitmapImage();
+            Resourse.SHOW.BeginInit();
+            img3 = path + "\\show.png";
+            Resourse.SHOW.UriSource = new Uri(
+              System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            Resourse.SHOW.EndInit();
+
+
+            Resourse.HIDE = new BitmapImage();
+            Resourse.HIDE.BeginInit();
+            img3 = path + "\\hide.png";
+            Resourse.HIDE.UriSource = new Uri(
+              System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            Resourse.HIDE.EndInit();
+
+            BitmapImage img; 
+            img=new BitmapImage();
+            img.BeginInit();
+             img3 = path + "\\objects.png";
+            img.UriSource = new Uri(    System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.SEL_OBJ.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\objects_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.SEL_OBJ.Add(false, img);
+
+            
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\faces.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.SEL_FACES.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\faces_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.SEL_FACES.Add(false, img);
+
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\FontUp.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.FONT_UP.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\FontUp_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.FONT_UP.Add(false, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\FontDown.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.FONT_DOWN.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\FontDown_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.FONT_DOWN.Add(false, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\diagramma.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.DGRM.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\diagramma_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.DGRM.Add(false, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\analise.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.INSOLATE.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\analise_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.INSOLATE.Add(false, img);
+
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\stop.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.STOP.Add(true, img);
+
+            // STOP has no "_tr" variant, so both states use stop.png.
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\stop.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.STOP.Add(false, img);
+
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\save.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.SAVECALC.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\save_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.SAVECALC.Add(false, img);
+
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\open.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.OPENCALC.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\open_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.OPENCALC.Add(false, img);
+
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\delete.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.DELETECALC.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\delete_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.DELETECALC.Add(false, img);
+
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\del.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.DEL_EDGE.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\del_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.DEL_EDGE.Add(false, img);
+
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\invis.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.INVIS_EDGE.Add(true, img);
+
+            img = new BitmapImage();
+            img.BeginInit();
+            img3 =  path + "\\invis_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            img.EndInit();
+            Resourse.INVIS_EDGE.Add(false, img);
+        }
+    }
+
+
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)]
+    public class Insolation_Command : IExternalCommand
+    {
+        private static UIApplication _uiapp;
+        private Element sel = null;
+        static Boolean _subscribed = false;
+        
+
+        public Insolation_Command()
+        {
+        }
+    }
+
+    
+    
+
+    public class CommandAvailDiagram : IExternalCommandAvailability
+    {
+        public CommandAvailDiagram()
+        {
+        }
+        /// <summary>
+        /// Available only while the results pane is hidden, an active view exists, that view's
+        /// model type is 1 or 2, and its model name contains "[mini]".
+        /// </summary>
+        public bool IsCommandAvailable(UIApplication uiApp, CategorySet selectedCategories)
+        {
+            int result;
+            bool isAvailbe = true;
+            
+
+            Guid docPanelId = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
+            DockablePaneId dpId = new DockablePaneId(docPanelId);
+            // The check against the pane comes before the view checks, so a shown pane disables
+            // the command even when no document is open.
+            if (uiApp.GetDockablePane(dpId).IsShown() == isAvailbe)
+            {
+                return false;
+            }
+
+            if (uiApp.ActiveUIDocument != null && uiApp.ActiveUIDocument.Document != null && uiApp.ActiveUIDocument.Document.ActiveView != null)
+            {
+                int mType = AnalyticalViewEntityManager.GetModelTypeProperty(uiApp.ActiveUIDocument.Document.ActiveView);
+                Boolean mx = (mType== 2||  mType==1) ?  true: false;
+                
+                // If GetModelName returns null, the Contains call below throws, so availability
+                // depends on it returning a string.
+                string type = AnalyticalViewEntityManager.GetModelName(uiApp.ActiveUIDocument.Document.ActiveView);
+
+                string text = "[mini]";
+
+
+
+                if (type.Contains(text) && mx)
+                {
+                    result = 1;
+                }
+                else
+                {
+                    result = 0;
+                }
+            }
+            else 
+            {
+                return false;
+            }
+            return result != 0 ? true : false;
+        }
+    }
+
+
+    public class CommandAvailAnalyse : IExternalCommandAvailability
+    {
+        public CommandAvailAnalyse()
+        {
+        }
+        /// <summary>
+        /// Always false, so any button bound to this class stays disabled.
+        /// </summary>
+        public bool IsCommandAvailable(UIApplication uiApp, CategorySet selectedCategories)
+        {
+            return false;
+        }
+    }
+}
