@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using System;
 using System.IO;
+using garroNex_Insolation_Mini;
 
 /// <summary>
 /// Vector shape font read from a text file of symbol definitions; each symbol's outline becomes a
@@ -366,5 +367,24 @@ class VFont
                 GC.KeepAlive(this);
             }
         }
+    }
+
+    /// <summary>
+    /// Отрезки символа парами концов, масштаб size к высоте шрифта, сдвиг в position;
+    /// width - шаг пера до следующего символа. Нет символа - пустой список и width = 0.
+    /// </summary>
+    public List<UV> GetSymbolLines(char symbol, double size, UV position, out double width)
+    {
+        List<UV> lines = new List<UV>();
+        width = 0.0;
+        VSymbol vs;
+        if (!pSymbs.TryGetValue(symbol, out vs))
+            return lines;
+        double k = size / heigth;
+        // The last point of pSymb is where the pen ends, not a segment end.
+        for (int i = 0; i < vs.pSymb.Count - 1; i++)
+            lines.Add(new UV(vs.pSymb[i].U * k + position.U, vs.pSymb[i].V * k + position.V));
+        width = vs.w * k;
+        return lines;
     }
 }

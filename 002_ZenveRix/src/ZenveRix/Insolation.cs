@@ -52,6 +52,41 @@ namespace ZenveRix
         string m_AssemblyDirectory = System.IO.Path.GetDirectoryName(typeof(Insolation).Assembly.Location);
         static Boolean isFree = true;
 
+        public Result OnStartup(UIControlledApplication application)
+        {
+            Resourse.font = new VFont(System.IO.Path.Combine(m_AssemblyDirectory, "res", "symbols.shp"));
+
+            // Ключи 0-5 читает Model.DrawSector: тень, солнце за фасадом, компас, затем солнце
+            // максимального, часового и прочего сектора.
+            ColorScale sectors = new ColorScale(0, FTypes.DISCRET_BASE_VALUES, "Секторы");
+            sectors.AddColor(0, System.Windows.Media.Color.FromRgb(128, 128, 128), "тень");
+            sectors.AddColor(1, System.Windows.Media.Color.FromRgb(0, 0, 139), "за фасадом");
+            sectors.AddColor(2, System.Windows.Media.Color.FromRgb(0, 100, 0), "компас");
+            sectors.AddColor(3, System.Windows.Media.Color.FromRgb(255, 0, 0), "максимум");
+            sectors.AddColor(4, System.Windows.Media.Color.FromRgb(255, 140, 0), "от 1 ч");
+            sectors.AddColor(5, System.Windows.Media.Color.FromRgb(255, 215, 0), "до 1 ч");
+            // Цвета диаграммы по часам инсоляции.
+            ColorScale hours = new ColorScale(1, FTypes.BEGIN_END_INTERVAL, "Инсоляция, ч");
+            hours.AddColor(0, System.Windows.Media.Color.FromRgb(0, 0, 255), "0");
+            hours.AddColor(1, System.Windows.Media.Color.FromRgb(255, 0, 0), "1");
+            hours.AddColor(2, System.Windows.Media.Color.FromRgb(255, 255, 0), "2");
+            hours.AddColor(3, System.Windows.Media.Color.FromRgb(0, 255, 0), "3");
+            Resourse.SCALES = new List<ColorScale>();
+            Resourse.SCALES.Add(sectors);
+            Resourse.SCALES.Add(hours);
+
+            LoadRes("res");
+            Resourse.info = new InsolPanel();
+            application.RegisterDockablePane(new DockablePaneId(new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}")), "Инсоляция", Resourse.info);
+
+            RibbonPanel panel = application.CreateRibbonPanel("Инсоляция");
+            CreateButton(panel, 0, "Инсоляция", "res\\insolation.png", "CommandAvailDiagram");
+
+            application.ViewActivated += OnViewActivated;
+            application.DockableFrameVisibilityChanged += OnDockableFrameVisibilityChanged;
+            return Result.Succeeded;
+        }
+
         public Result OnShutdown(UIControlledApplication application)
         {
             return Result.Succeeded;
@@ -385,6 +420,16 @@ namespace ZenveRix
 
         public Insolation_Command()
         {
+        }
+
+        /// <summary>
+        /// Показывает панель; OnViewActivated прячет ее при каждой смене вида.
+        /// </summary>
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            _uiapp = commandData.Application;
+            _uiapp.GetDockablePane(new DockablePaneId(new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}"))).Show();
+            return Result.Succeeded;
         }
     }
 

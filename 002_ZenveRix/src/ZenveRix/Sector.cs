@@ -10,9 +10,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using System.Data.Sql;
 using System.Data.SqlClient;
-using Autodesk.Revit.DB.Analytical.Model;
 using Autodesk.Revit.DB.Analysis;
-using GbXML;
 using Autodesk.Revit.DB.Architecture;
 
 namespace ZenveRix
@@ -60,6 +58,18 @@ namespace ZenveRix
         public TimeSpan GetLength()
         {
             return length;
+        }
+        /// <summary>
+        /// Заканчивает сектор: время конца, последняя точка дуги и длина (конец - начало)
+        /// </summary>
+        public void End(ValueType endSector, XYZ lastPoint)
+        {
+            end = endSector;
+            sectorArc.Add(lastPoint);
+            if (start is DateTime && end is DateTime)
+                length = (DateTime)end - (DateTime)start;
+            else if (start is TimeSpan && end is TimeSpan)
+                length = (TimeSpan)end - (TimeSpan)start;
         }
     }
 }

@@ -9,9 +9,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using System.Data.Sql;
 using System.Data.SqlClient;
-using Autodesk.Revit.DB.Analytical.Model;
 using Autodesk.Revit.DB.Analysis;
-using GbXML;
 using Autodesk.Revit.DB.Architecture;
 
 namespace ZenveRix

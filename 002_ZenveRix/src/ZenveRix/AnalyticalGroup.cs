@@ -1,0 +1,12 @@
+namespace ZenveRix
+{
+    /// <summary>
+    /// Тип аналитической группы; в хранилище группы записан как int.
+    /// </summary>
+    enum AnalyticalGroup
+    {
+        Space,
+        Wall,
+        Building
+    }
+}

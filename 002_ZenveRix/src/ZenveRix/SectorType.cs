@@ -1,0 +1,13 @@
+namespace ZenveRix
+{
+    /// <summary>
+    /// Sun - солнце видно, TempTime - затенено, BackHome - солнце за фасадом.
+    /// </summary>
+    enum SectorType
+    {
+        Sun,
+        TempTime,
+        BackHome,
+        Compas
+    }
+}
