@@ -175,11 +175,4 @@ namespace Autodesk.Revit.ApplicationServices
 
         public DocumentSet Documents { get; }
     }
-
-    public class ControlledApplication
-    {
-        internal ControlledApplication() { }
-
-        public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
-    }
 }

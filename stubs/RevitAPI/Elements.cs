@@ -216,8 +216,6 @@ namespace Autodesk.Revit.DB
         }
 
         public static SketchPlane Create(Document document, Plane plane) => new SketchPlane(document, plane);
-
-        public Plane GetPlane() => plane;
     }
 
     public class CurveElement : Element
@@ -280,7 +278,6 @@ namespace Autodesk.Revit.DB
 
         // Radians.
         public double Latitude { get; internal set; }
-        public double Longitude { get; internal set; }
         public string ProjectLocationName { get; internal set; }
         public bool Visible { get; set; }
     }

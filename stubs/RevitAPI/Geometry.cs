@@ -222,9 +222,6 @@ namespace Autodesk.Revit.DB
         public IntersectionResult() { }
 
         public double Distance { get; set; }
-        public double Parameter { get; set; }
-        public UV UVPoint { get; set; }
-        public XYZ XYZPoint { get; set; }
     }
 
     public class IntersectionResultArray : IEnumerable
@@ -289,7 +286,6 @@ namespace Autodesk.Revit.DB
         internal Solid() { }
 
         public FaceArray Faces => faces;
-        public double Volume => throw new NotSupportedException();
     }
 
     public class FaceArray : IEnumerable

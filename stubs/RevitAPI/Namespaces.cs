@@ -75,8 +75,6 @@ namespace Autodesk.Revit.DB.Architecture
         }
 
         public static TopographySurface Create(Document document, IList<XYZ> points) => new TopographySurface(document, points);
-
-        public IList<XYZ> GetPoints() => new List<XYZ>(points);
     }
 }
 

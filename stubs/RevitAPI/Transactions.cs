@@ -59,9 +59,6 @@ namespace Autodesk.Revit.DB
         }
 
         public bool HasStarted() => status == TransactionStatus.Started;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-        public TransactionStatus GetStatus() => status;
-        public string GetName() => name;
 
         public FailureHandlingOptions GetFailureHandlingOptions() => failureHandlingOptions;
 
@@ -89,8 +86,6 @@ namespace Autodesk.Revit.DB
             preprocessor = failuresPreprocessor;
             return this;
         }
-
-        public IFailuresPreprocessor GetFailuresPreprocessor() => preprocessor;
     }
 
     public interface IFailuresPreprocessor

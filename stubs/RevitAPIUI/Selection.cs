@@ -45,8 +45,6 @@ namespace Autodesk.Revit.UI.Selection
 
         internal Selection() { }
 
-        public ICollection<ElementId> GetElementIds() => new List<ElementId>(selected);
-
         public void SetElementIds(ICollection<ElementId> elementIds)
         {
             selected = new List<ElementId>(elementIds);

@@ -48,12 +48,7 @@ namespace Autodesk.Revit.UI
 
     public class UIControlledApplication
     {
-        internal UIControlledApplication(ControlledApplication controlledApplication)
-        {
-            ControlledApplication = controlledApplication;
-        }
-
-        public ControlledApplication ControlledApplication { get; }
+        internal UIControlledApplication() { }
 
         public event EventHandler<ViewActivatedEventArgs> ViewActivated;
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
@@ -63,11 +58,7 @@ namespace Autodesk.Revit.UI
             DockablePane.Register(id);
         }
 
-        public void CreateRibbonTab(string tabName) { }
-
         public RibbonPanel CreateRibbonPanel(string panelName) => new RibbonPanel(panelName);
-
-        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => new RibbonPanel(panelName);
     }
 
     public interface IExternalApplication

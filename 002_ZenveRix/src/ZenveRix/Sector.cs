@@ -66,10 +66,7 @@ namespace ZenveRix
         {
             end = endSector;
             sectorArc.Add(lastPoint);
-            if (start is DateTime && end is DateTime)
-                length = (DateTime)end - (DateTime)start;
-            else if (start is TimeSpan && end is TimeSpan)
-                length = (TimeSpan)end - (TimeSpan)start;
+            length = (DateTime)end - (DateTime)start;
         }
     }
 }
