@@ -9,14 +9,12 @@ namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
     {
-        INVALID = -1,
         OST_GenericModel = -2000151,
         OST_Windows = -2000014
     }
 
     public enum BuiltInParameter
     {
-        INVALID = -1,
         GENERIC_WIDTH,
         GENERIC_HEIGHT
     }

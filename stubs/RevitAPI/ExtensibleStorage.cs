@@ -9,9 +9,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public enum AccessLevel
     {
-        Public = 1,
-        Vendor = 2,
-        Application = 3
+        Public = 1
     }
 
     public class Schema

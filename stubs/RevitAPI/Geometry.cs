@@ -207,14 +207,7 @@ namespace Autodesk.Revit.DB
 
     public enum SetComparisonResult
     {
-        LeftEmpty = 1,
-        RightEmpty = 2,
-        BothEmpty = 3,
-        Disjoint = 4,
-        Overlap = 8,
-        Subset = 16,
-        Superset = 32,
-        Equal = 64
+        Overlap = 8
     }
 
     public class IntersectionResult

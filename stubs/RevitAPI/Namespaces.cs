@@ -7,8 +7,7 @@ namespace Autodesk.Revit.Attributes
 {
     public enum TransactionMode
     {
-        Manual = 1,
-        ReadOnly = 2
+        Manual = 1
     }
 
     public enum RegenerationOption

@@ -10,10 +10,7 @@ namespace Autodesk.Revit.DB
         Uninitialized,
         Started,
         RolledBack,
-        Committed,
-        Pending,
-        Error,
-        Proceed
+        Committed
     }
 
     public class Transaction : IDisposable
@@ -95,18 +92,12 @@ namespace Autodesk.Revit.DB
 
     public enum FailureProcessingResult
     {
-        Continue,
-        ProceedWithRollBack,
-        ProceedWithCommit,
-        WaitForUserInput
+        Continue
     }
 
     public enum FailureSeverity
     {
-        None,
-        Warning,
-        Error,
-        DocumentCorruption
+        Warning
     }
 
     public class FailureMessageAccessor

@@ -54,12 +54,7 @@ namespace Autodesk.Revit.UI
 
     public enum DockPosition
     {
-        Top = 59419,
-        Left = 59420,
-        Right = 59421,
-        Bottom = 59422,
-        Floating = 59423,
-        Tabbed = 59424
+        Right = 59421
     }
 
     public class DockablePaneState

@@ -10,27 +10,13 @@ namespace Autodesk.Revit.UI.Selection
     {
         Nothing,
         Element,
-        PointOnElement,
-        Edge,
-        Face,
-        LinkedElement,
-        Subelement
+        Face
     }
 
     [Flags]
     public enum ObjectSnapTypes
     {
-        None = 0,
-        Endpoints = 1,
-        Midpoints = 2,
-        Nearest = 4,
-        WorkPlaneGrid = 8,
-        Intersections = 16,
-        Centers = 32,
-        Perpendicular = 64,
-        Tangents = 128,
-        Quadrants = 256,
-        Points = 512
+        WorkPlaneGrid = 8
     }
 
     public interface ISelectionFilter

@@ -9,9 +9,7 @@ namespace Autodesk.Revit.UI
 {
     public enum Result
     {
-        Failed = -1,
-        Succeeded = 0,
-        Cancelled = 1
+        Succeeded = 0
     }
 
     public class UIApplication
@@ -86,10 +84,7 @@ namespace Autodesk.Revit.UI
 
     public enum ExternalEventRequest
     {
-        Accepted,
-        Pending,
-        Denied,
-        TimedOut
+        Accepted
     }
 
     public interface IExternalEventHandler
