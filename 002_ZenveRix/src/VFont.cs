@@ -96,7 +96,7 @@ class VFont
                                         {
                                             break;
                                         }
-                                        if (enumer.MoveNext()) { line1 = enumer.Current; }
+                                        line1 = enumer.MoveNext() ? enumer.Current : "";
                                     } while (line1.Length > 0);
                                 }
                                 // Splits on commas while keeping parenthesised groups whole, so a
@@ -110,11 +110,15 @@ class VFont
                                 Y = 0.0;
                                 pre_s = new UV(0.0, 0.0);
                                 dec = true;
+                                coef = 1.0;
                                 max_x = 0.0;
                                 min_x = 0.0;
                                 for (i = 0; i < sl.Count; i++)
                                 {
                                     string s1 = sl[i];
+                                    // A two-character token with a leading '0' is a code written in
+                                    // hex, e.g. "08" is code 8 and "0C" code 12.
+                                    if (s1.Length == 2 && s1[0] == '0' && Uri.IsHexDigit(s1[1])) { s1 = Convert.ToInt32(s1, 16).ToString(); }
                                     // Code 0 ends the symbol; the final pen X is stored as the
                                     // symbol's advance width.
                                     if (s1 == "0") { pp.Add(new UV(X, Y)); break; }
@@ -128,9 +132,8 @@ class VFont
                                     if (s1 == "6") { X = pre_s.U; Y = pre_s.V; continue; }
 
                                     // Code 7 draws a previously loaded symbol at the pen; its last
-                                    // point is left out. spp stays null when the code is unknown,
-                                    // so the referenced symbol must be defined earlier in the
-                                    // file.
+                                    // point is left out. spp stays null when the code is unknown
+                                    // (not defined earlier in the file), and nothing is drawn.
                                     if (s1 == "7")
                                     {
                                         i += 1;
@@ -140,7 +143,7 @@ class VFont
                                         pmi = 0;
                                         List<UV> spp = null;
                                         if (pSymbs.ContainsKey(sindex)) { spp = pSymbs[sindex].pSymb; }
-                                        if (dec)
+                                        if (dec && spp != null)
                                         {
                                             if (spp.Count > 1)
                                             {
@@ -211,8 +214,9 @@ class VFont
                                         {
                                             // Code 10 is an octant arc: radius, then a digit pair
                                             // for start octant and octant span, with a leading '-'
-                                            // for clockwise. A missing span digit is padded with 0
-                                            // and a 0 start octant means 8 (360 degrees).
+                                            // for clockwise. A missing span digit is padded with 0,
+                                            // a 0 start octant means 8 (360 degrees) and a 0 span
+                                            // means 8 octants (the full circle).
                                             r = double.Parse(s7[0]) * coef;
                                             string s8 = s7[1];
                                             neg = s8[0] == '-';
@@ -232,13 +236,15 @@ class VFont
                                             // placed around it.
                                             X -= (Math.Cos(angle) * r);
                                             Y -= (Math.Sin(angle) * r);
-                                            if (neg) { s9 = "-" + s8[3]; }
+                                            if (neg) { s9 = "" + s8[3]; }
                                             else { s9 = "" + s8[2]; }
+                                            if (s9 == "0") { s9 = "8"; }
                                             // Example: "13" starts at 45 degrees and stops at 45 +
-                                            // 3*45 = 180; points are stepped every 30 degrees,
-                                            // then the exact stop angle is added.
+                                            // 3*45 = 180; points are stepped every 30 degrees while
+                                            // a step stays short of the stop, then the last leg
+                                            // goes to the exact stop angle.
                                             double angle_stop = double.Parse(s9) * (neg ? -45 : 45) + arange;
-                                            while (neg ? arange > angle_stop : arange < angle_stop)
+                                            while (neg ? arange - 30.0 > angle_stop : arange + 30.0 < angle_stop)
                                             {
                                                 if (dec) { angle = arange * M_PI / 180.0; o_p(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y); }
                                                 arange += (neg ? -30.0 : 30.0);
@@ -249,9 +255,8 @@ class VFont
                                                 angle = arange * M_PI / 180.0; o_p(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y);
                                                 angle = angle_stop * M_PI / 180.0; o_p(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y);
                                             }
-                                            // The pen ends at the last stepped angle, which can
-                                            // overshoot angle_stop by up to 30 degrees.
-                                            angle = arange * M_PI / 180.0;
+                                            // The pen ends at the stop angle.
+                                            angle = angle_stop * M_PI / 180.0;
                                             X = (Math.Cos(angle) * r + X);
                                             Y = (Math.Sin(angle) * r + Y);
                                         }
@@ -272,7 +277,7 @@ class VFont
                                             now_r = new UV(now_s.U, now_s.V);
                                             bulge = double.Parse(s11[2]);
                                             scale = Math.Sqrt(Math.Pow(Y - now_r.V, 2.0) + Math.Pow(X - now_s.U, 2.0));
-                                            arc_len = Math.Abs(bulge) * scale / 254.0 * coef;
+                                            arc_len = Math.Abs(bulge) * scale / 254.0;
                                             // Radius from chord c and sagitta h: r = c^2/(8h) +
                                             // h/2, e.g. c=2, h=1 gives r=1.
                                             r = (scale * scale) / (arc_len * 8.0) + (arc_len) * 0.5;
@@ -326,12 +331,10 @@ class VFont
                                         arc_len = 0.0;
                                         if (s1.Length > 1)
                                         {
-                                            // Strips the leading '0' and the direction digit; a
-                                            // two-character token like "0C" yields an empty length
-                                            // string.
+                                            // Strips the leading '0' and the direction digit; the
+                                            // length is hex like the whole token.
                                             string ls = s1.Substring(1, s1.Length - 2);
-                                            if (!hexc_is_used) { arc_len = double.Parse(ls) * coef; }
-                                            else { arc_len = int.Parse(ls, System.Globalization.NumberStyles.HexNumber) * coef; }
+                                            arc_len = int.Parse(ls, System.Globalization.NumberStyles.HexNumber) * coef;
                                         }
                                         string s_a = "" + s1[s1.Length - 1];
                                         pre_r = new UV(arc_len, 0.0);
@@ -347,7 +350,7 @@ class VFont
                                     }
                                 }
                                 str = str.Substring(1);
-                                // Once a symbol name starts with '0', names and packed lengths are
+                                // Once a symbol name starts with '0', names and subshape codes are
                                 // read as hex for this and all later symbols.
                                 if (!hexc_is_used && str[0] != '0') { hexc_is_used = false; } else { hexc_is_used = true; }
                                 if (hexc_is_used)

@@ -49,6 +49,8 @@ namespace Autodesk.Revit.DB
         // Opening a family needs the family's own file.
         public Document EditFamily(Family loadedFamily) => throw new NotSupportedException();
 
+        public bool Close(bool saveModified) => Application.Documents.Erase(this);
+
         internal ElementId AddElement(Element element)
         {
             ElementId id = new ElementId(nextId++);
@@ -73,6 +75,7 @@ namespace Autodesk.Revit.DB
             items.Add(item);
             return true;
         }
+        internal bool Erase(Document item) => items.Remove(item);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 

@@ -119,5 +119,7 @@ namespace Autodesk.Revit.UI.Events
     public class DockableFrameVisibilityChangedEventArgs : EventArgs
     {
         internal DockableFrameVisibilityChangedEventArgs() { }
+
+        public DockablePaneId PaneId { get; }
     }
 }

@@ -134,6 +134,10 @@ namespace ZenveRix
             Guid guid = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
             DockablePaneId dpId = new DockablePaneId(guid);
             ((UIApplication)sender).GetDockablePane(dpId).Hide();
+            // Schedules and sheets have no sun settings; no model is built for them, and the pane
+            // cannot be shown there.
+            if (document.ActiveView.SunAndShadowSettings == null)
+                return;
 
             String tl = document.ActiveView.SunAndShadowSettings.ProjectLocationName;
             double l = document.ActiveView.SunAndShadowSettings.Latitude;
@@ -173,9 +177,9 @@ namespace ZenveRix
             UIApplication uiapp = (UIApplication)sender;
             Guid guid = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
             DockablePaneId dpId = new DockablePaneId(guid);
-            // Resets the panel only when the pane becomes shown; hiding it leaves the panel state
-            // as it is.
-            if (uiapp.GetDockablePane(dpId).IsShown() == isShown)
+            // Resets the panel only when this pane becomes shown; hiding it, or another pane,
+            // leaves the panel state as it is.
+            if (e.PaneId.Guid == guid && uiapp.GetDockablePane(dpId).IsShown() == isShown)
             {
                 Resourse.info.ToDefault();
             }

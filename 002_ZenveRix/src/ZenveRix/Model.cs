@@ -239,8 +239,8 @@ namespace ZenveRix
         /// <returns>Все линки документа</returns>
         private IEnumerable<ExternalFileReference> GetLinkedFileReferences()
         {
-            // Only link types collected in the active view are considered.
-            IList<Element> collector = new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(RevitLinkType)).ToElements();
+            // Link types belong to no view, so they are collected over the whole document.
+            IList<Element> collector = new FilteredElementCollector(doc).OfClass(typeof(RevitLinkType)).ToElements();
             List<ExternalFileReference> result = new List<ExternalFileReference>();
             foreach (Element e in collector)
                 result.Add(e.GetExternalFileReference());
@@ -262,7 +262,7 @@ namespace ZenveRix
 
             var linkedDocs = new List<Document>();
             // A linked document counts only if it is open in the session and its path equals,
-            // character for character, the user-visible path of a link type in the active view.
+            // character for character, the user-visible path of a link type of the document.
             foreach (Document linkedDoc in doc.Application.Documents)
             {
                 foreach (var path in referencedPaths)
@@ -1141,7 +1141,8 @@ namespace ZenveRix
                 IList<Element> familyElements;
                 // Opens the family document of the window type. This is why no transaction may be
                 // open on doc when this method is called.
-                using (FilteredElementCollector vievF = new FilteredElementCollector(doc.EditFamily(window.Symbol.Family)))
+                Document familyDoc = doc.EditFamily(window.Symbol.Family);
+                using (FilteredElementCollector vievF = new FilteredElementCollector(familyDoc))
                 {
                     familyElements = vievF.OfCategoryId(new ElementId(-2000016)).ToElements();
                 }
@@ -1160,6 +1161,8 @@ namespace ZenveRix
                         }
                     }
                 }
+                // The family document is only read, so it is closed without saving.
+                familyDoc.Close(false);
 
                 // Only materials found on the family's elements of the given category count as
                 // glass. With none found the method returns null without inspecting the instance.
@@ -1175,7 +1178,7 @@ namespace ZenveRix
                             foreach (GeometryObject geomObjectF in geometryFamily.GetInstanceGeometry())
                             {
                                 if (geomObjectF.GetType() != typeof(Solid)) continue;
-                                foreach (PlanarFace vPlanarFace in ((Solid)geomObjectF).Faces)
+                                foreach (PlanarFace vPlanarFace in ((Solid)geomObjectF).Faces.OfType<PlanarFace>())
                                 {
                                     ElementId materielId = vPlanarFace.MaterialElementId;
                                     // Returns the first face that uses one of those materials and
@@ -1189,7 +1192,7 @@ namespace ZenveRix
                         else
                         {
                             if (geomObject.GetType() != typeof(Solid)) continue;
-                            foreach (PlanarFace vPlanarFace in ((Solid)geomObject).Faces)
+                            foreach (PlanarFace vPlanarFace in ((Solid)geomObject).Faces.OfType<PlanarFace>())
                             {
                                 ElementId materielId = vPlanarFace.MaterialElementId;
                                 if (ListMaterials.Contains(materielId) && vPlanarFace.FaceNormal.IsAlmostEqualTo(wall.Orientation.Negate()))
@@ -1563,11 +1566,19 @@ namespace ZenveRix
                     XYZ xyz = null;
                     // xyz starts as null, so the user is asked at least once, and again until
                     // GeomUtils.bsl accepts the point.
-                    while (!GeomUtils.bsl(geometryPlanarFace2, xyz))
+                    // Escape ends the pick with an exception; the temporary work plane is rolled
+                    // back either way.
+                    try
                     {
-                        xyz = uiapp.ActiveUIDocument.Selection.PickPoint(ObjectSnapTypes.WorkPlaneGrid, "Please pick a point on the plane defined by the selected face");
+                        while (!GeomUtils.bsl(geometryPlanarFace2, xyz))
+                        {
+                            xyz = uiapp.ActiveUIDocument.Selection.PickPoint(ObjectSnapTypes.WorkPlaneGrid, "Please pick a point on the plane defined by the selected face");
+                        }
                     }
-                    t.RollBack();
+                    finally
+                    {
+                        t.RollBack();
+                    }
                     selectAnalyseFace = new SelectFacePointInfo();
                     selectAnalyseFace.face = geometryPlanarFace2;
                     selectAnalyseFace.point = xyz;
@@ -1861,12 +1872,13 @@ namespace ZenveRix
 
                     foreach (GeometryObject geometryObject in geometryElement)
                     {
-                        // A bare planar face in the element geometry is added directly, without
-                        // the faces check applied to faces of solids.
+                        // A bare planar face in the element geometry is added only if it is an
+                        // item of faces, like the faces of solids.
                         if (geometryObject.GetType() == typeof(PlanarFace))
                         {
                             PlanarFace planar = (PlanarFace)geometryObject;
-                            Selected_Faces.Add(planar);
+                            if (faces.IndexOf(planar) >= 0)
+                                Selected_Faces.Add(planar);
                             continue;
                         }
 
@@ -1991,7 +2003,7 @@ namespace ZenveRix
 
                 double min_edge = UnitUtils.ConvertToInternalUnits(info_panel.GetMinEdge(), DisplayUnitType.DUT_METERS);
 
-                if (geom.Area < min_edge)
+                if (geom.Area < min_edge * min_edge)
                     continue;
                 BoundingBoxUV Box = geom.GetBoundingBox();
                 // Samples the face's UV bounding box on a square grid and counts only samples
