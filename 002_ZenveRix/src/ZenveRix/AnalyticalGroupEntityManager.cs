@@ -12,28 +12,18 @@ namespace ZenveRix
     static class AnalyticalGroupEntityManager
     {
         private static readonly Guid schemaGuid = new Guid("{CF6BE062-B1FF-4A03-990F-14435D00EEB9}");
-        private static Schema schema;
 
         /// <summary>
         /// Схема группы: ищется по GUID, создаётся один раз.
         /// </summary>
         public static Schema GetSchema()
         {
-            if (schema != null)
-                return schema;
-            schema = Schema.Lookup(schemaGuid);
-            if (schema != null)
-                return schema;
-
-            SchemaBuilder builder = new SchemaBuilder(schemaGuid);
-            builder.SetSchemaName("AnalyticalGroup");
-            builder.SetReadAccessLevel(AccessLevel.Public);
-            builder.SetWriteAccessLevel(AccessLevel.Public);
-            builder.AddSimpleField("Type", typeof(int));
-            builder.AddArrayField("Members", typeof(ElementId));
-            builder.AddSimpleField("ViewId", typeof(ElementId));
-            schema = builder.Finish();
-            return schema;
+            return StorageSchema.Get(schemaGuid, "AnalyticalGroup", builder =>
+            {
+                builder.AddSimpleField("Type", typeof(int));
+                builder.AddArrayField("Members", typeof(ElementId));
+                builder.AddSimpleField("ViewId", typeof(ElementId));
+            });
         }
 
         /// <summary>

@@ -12,28 +12,18 @@ namespace ZenveRix
     static class AnalyticalObjectEntityManager
     {
         private static readonly Guid schemaGuid = new Guid("{C29AB3C0-1208-4919-A6B4-D171A9D71043}");
-        private static Schema schema;
 
         /// <summary>
         /// Схема данных аналитического объекта: ищется по GUID, создаётся один раз.
         /// </summary>
-        public static Schema GetSchema()
+        private static Schema GetSchema()
         {
-            if (schema != null)
-                return schema;
-            schema = Schema.Lookup(schemaGuid);
-            if (schema != null)
-                return schema;
-
-            SchemaBuilder builder = new SchemaBuilder(schemaGuid);
-            builder.SetSchemaName("AnalyticalObject");
-            builder.SetReadAccessLevel(AccessLevel.Public);
-            builder.SetWriteAccessLevel(AccessLevel.Public);
-            builder.AddSimpleField("ObjectType", typeof(int));
-            builder.AddSimpleField("Parent", typeof(ElementId));
-            builder.AddMapField("DoubleProperties", typeof(string), typeof(double)).SetUnitType(UnitType.UT_Number);
-            schema = builder.Finish();
-            return schema;
+            return StorageSchema.Get(schemaGuid, "AnalyticalObject", builder =>
+            {
+                builder.AddSimpleField("ObjectType", typeof(int));
+                builder.AddSimpleField("Parent", typeof(ElementId));
+                builder.AddMapField("DoubleProperties", typeof(string), typeof(double)).SetUnitType(UnitType.UT_Number);
+            });
         }
 
         /// <summary>

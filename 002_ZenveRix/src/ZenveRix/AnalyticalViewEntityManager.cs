@@ -11,29 +11,19 @@ namespace ZenveRix
     static class AnalyticalViewEntityManager
     {
         private static readonly Guid schemaGuid = new Guid("{38B84377-DB0F-49F4-BBCD-257A9AEAF58A}");
-        private static Schema schema;
 
         /// <summary>
         /// Схема данных вида: ищется по GUID, создаётся один раз.
         /// </summary>
         public static Schema GetSchema()
         {
-            if (schema != null)
-                return schema;
-            schema = Schema.Lookup(schemaGuid);
-            if (schema != null)
-                return schema;
-
-            SchemaBuilder builder = new SchemaBuilder(schemaGuid);
-            builder.SetSchemaName("AnalyticalView");
-            builder.SetReadAccessLevel(AccessLevel.Public);
-            builder.SetWriteAccessLevel(AccessLevel.Public);
-            builder.AddSimpleField("ModelType", typeof(int));
-            builder.AddSimpleField("ModelName", typeof(string));
-            builder.AddSimpleField("ParentViewId", typeof(ElementId));
-            builder.AddSimpleField("CreationDateTime", typeof(string));
-            schema = builder.Finish();
-            return schema;
+            return StorageSchema.Get(schemaGuid, "AnalyticalView", builder =>
+            {
+                builder.AddSimpleField("ModelType", typeof(int));
+                builder.AddSimpleField("ModelName", typeof(string));
+                builder.AddSimpleField("ParentViewId", typeof(ElementId));
+                builder.AddSimpleField("CreationDateTime", typeof(string));
+            });
         }
 
         /// <summary>
@@ -41,18 +31,12 @@ namespace ZenveRix
         /// </summary>
         public static int GetModelTypeProperty(View view)
         {
-            Entity entity = view.GetEntity(GetSchema());
-            if (!entity.IsValid())
-                return 0;
-            return entity.Get<int>("ModelType");
+            return Get(view, "ModelType", 0);
         }
 
         public static string GetModelName(View view)
         {
-            Entity entity = view.GetEntity(GetSchema());
-            if (!entity.IsValid())
-                return "";
-            return entity.Get<string>("ModelName");
+            return Get(view, "ModelName", "");
         }
 
         /// <summary>
@@ -60,18 +44,21 @@ namespace ZenveRix
         /// </summary>
         public static ElementId GetParentViewId(View view)
         {
-            Entity entity = view.GetEntity(GetSchema());
-            if (!entity.IsValid())
-                return ElementId.InvalidElementId;
-            return entity.Get<ElementId>("ParentViewId");
+            return Get(view, "ParentViewId", ElementId.InvalidElementId);
         }
 
         public static string GetCreationDateTime(View view)
         {
+            return Get(view, "CreationDateTime", "");
+        }
+
+        /// <summary>
+        /// Поле данных вида, или missing, если у вида их нет.
+        /// </summary>
+        private static T Get<T>(View view, string field, T missing)
+        {
             Entity entity = view.GetEntity(GetSchema());
-            if (!entity.IsValid())
-                return "";
-            return entity.Get<string>("CreationDateTime");
+            return entity.IsValid() ? entity.Get<T>(field) : missing;
         }
     }
 }

@@ -28,28 +28,22 @@ namespace ZenveRix
         /// </summary>
         public Schema GetInsolationDataSchema()
         {
-            Schema schema = Schema.Lookup(dataSchemaGuid);
-            if (schema != null)
-                return schema;
-
             // The value schema must exist before a field refers to it as its sub-schema.
             GetInsolationValueDataSchema();
-            SchemaBuilder builder = new SchemaBuilder(dataSchemaGuid);
-            builder.SetSchemaName("InsolationData");
-            builder.SetReadAccessLevel(AccessLevel.Public);
-            builder.SetWriteAccessLevel(AccessLevel.Public);
-            // Revit storage has no DateTime or long: the date is kept as its ticks in a string.
-            builder.AddSimpleField("Date", typeof(string));
-            builder.AddSimpleField("FontSize", typeof(double)).SetUnitType(UnitType.UT_Number);
-            builder.AddSimpleField("MinEdge", typeof(double)).SetUnitType(UnitType.UT_Number);
-            builder.AddSimpleField("StepGrid", typeof(double)).SetUnitType(UnitType.UT_Number);
-            builder.AddArrayField("ParamWnd", typeof(double)).SetUnitType(UnitType.UT_Number);
-            builder.AddSimpleField("TypeCalc", typeof(int));
-            builder.AddSimpleField("TypeNorm", typeof(int));
-            builder.AddSimpleField("TypeVal", typeof(int));
-            builder.AddSimpleField("TypeWnd", typeof(int));
-            builder.AddMapField("Faces", typeof(int), typeof(Entity)).SetSubSchemaGUID(valueSchemaGuid);
-            return builder.Finish();
+            return StorageSchema.Get(dataSchemaGuid, "InsolationData", builder =>
+            {
+                // Revit storage has no DateTime or long: the date is kept as its ticks in a string.
+                builder.AddSimpleField("Date", typeof(string));
+                builder.AddSimpleField("FontSize", typeof(double)).SetUnitType(UnitType.UT_Number);
+                builder.AddSimpleField("MinEdge", typeof(double)).SetUnitType(UnitType.UT_Number);
+                builder.AddSimpleField("StepGrid", typeof(double)).SetUnitType(UnitType.UT_Number);
+                builder.AddArrayField("ParamWnd", typeof(double)).SetUnitType(UnitType.UT_Number);
+                builder.AddSimpleField("TypeCalc", typeof(int));
+                builder.AddSimpleField("TypeNorm", typeof(int));
+                builder.AddSimpleField("TypeVal", typeof(int));
+                builder.AddSimpleField("TypeWnd", typeof(int));
+                builder.AddMapField("Faces", typeof(int), typeof(Entity)).SetSubSchemaGUID(valueSchemaGuid);
+            });
         }
 
         /// <summary>
@@ -57,17 +51,11 @@ namespace ZenveRix
         /// </summary>
         public Schema GetInsolationValueDataSchema()
         {
-            Schema schema = Schema.Lookup(valueSchemaGuid);
-            if (schema != null)
-                return schema;
-
-            SchemaBuilder builder = new SchemaBuilder(valueSchemaGuid);
-            builder.SetSchemaName("InsolationValueData");
-            builder.SetReadAccessLevel(AccessLevel.Public);
-            builder.SetWriteAccessLevel(AccessLevel.Public);
-            builder.AddArrayField("Points", typeof(UV)).SetUnitType(UnitType.UT_Length);
-            builder.AddArrayField("Values", typeof(double)).SetUnitType(UnitType.UT_Number);
-            return builder.Finish();
+            return StorageSchema.Get(valueSchemaGuid, "InsolationValueData", builder =>
+            {
+                builder.AddArrayField("Points", typeof(UV)).SetUnitType(UnitType.UT_Length);
+                builder.AddArrayField("Values", typeof(double)).SetUnitType(UnitType.UT_Number);
+            });
         }
 
         public Entity CreateIncolationValueData(InsolParam param, IDictionary<int, IDictionary<UV, double>> data)

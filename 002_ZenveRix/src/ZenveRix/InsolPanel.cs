@@ -17,7 +17,7 @@ namespace ZenveRix
     /// Панель инсоляции. Built in code; every action goes to the model through the request
     /// handler and the external event, so model work runs in Revit's API context.
     /// </summary>
-    partial class InsolPanel : Page, IDockablePaneProvider
+    class InsolPanel : Page, IDockablePaneProvider
     {
         private const uint WM_KEYDOWN = 0x0100;
         private const uint WM_KEYUP = 0x0101;
