@@ -14,7 +14,7 @@ static class Module1
     /// Делит строку по sep; текст между open и close остается одной частью (без самих скобок).
     /// Части обрезаются по пробелам, пустые части сохраняются.
     /// </summary>
-    public static List<string> ccc(string str, char sep, char open, char close)
+    public static List<string> SplitKeepingGroups(string str, char sep, char open, char close)
     {
         List<string> result = new List<string>();
         StringBuilder part = new StringBuilder();

@@ -102,7 +102,7 @@ class VFont
                                 // Splits on commas while keeping parenthesised groups whole, so a
                                 // pair like (3,4) stays one token for the codes that read
                                 // coordinates.
-                                sl = Module1.ccc(line, ',', '(', ')');
+                                sl = Module1.SplitKeepingGroups(line, ',', '(', ')');
 
                                 // рисуем символ
                                 angle = 0.0;
@@ -162,7 +162,7 @@ class VFont
                                         i += 1;
                                         // Code 8 is one relative move; a segment from old to new
                                         // pen is added only while drawing is on.
-                                        List<string> s3 = Module1.ccc(sl[i], ',', '"', '"');
+                                        List<string> s3 = Module1.SplitKeepingGroups(sl[i], ',', '"', '"');
                                         if (s3.Count >= 2)
                                         {
                                             if (dec)
@@ -188,7 +188,7 @@ class VFont
                                             {
                                                 i += 1;
                                                 string s4 = sl[i];
-                                                List<string> s5 = Module1.ccc(s4, ',', '"', '"');
+                                                List<string> s5 = Module1.SplitKeepingGroups(s4, ',', '"', '"');
                                                 if (s5.Count >= 2)
                                                 {
                                                     if (dec)
@@ -209,7 +209,7 @@ class VFont
                                     {
                                         i += 1;
                                         string s6 = sl[i];
-                                        List<string> s7 = Module1.ccc(s6, ',', '"', '"');
+                                        List<string> s7 = Module1.SplitKeepingGroups(s6, ',', '"', '"');
                                         if (s7.Count >= 2)
                                         {
                                             // Code 10 is an octant arc: radius, then a digit pair
@@ -267,7 +267,7 @@ class VFont
                                     {
                                         i += 1;
                                         string s10 = sl[i];
-                                        List<string> s11 = Module1.ccc(s10, ',', '"', '"');
+                                        List<string> s11 = Module1.SplitKeepingGroups(s10, ',', '"', '"');
                                         // Code 12 is a bulge arc: x, y offset and a bulge where
                                         // 127 gives a half circle; chord length and sagitta give
                                         // the radius.

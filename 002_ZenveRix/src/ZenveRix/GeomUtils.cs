@@ -12,7 +12,7 @@ namespace ZenveRix
         /// <summary>
         /// Цвет заливки поверхности с образцом и прозрачностью, линии того же цвета.
         /// </summary>
-        public static OverrideGraphicSettings bsk(Color color, int transparency, FillPatternElement pattern)
+        public static OverrideGraphicSettings CreateColorOverride(Color color, int transparency, FillPatternElement pattern)
         {
             OverrideGraphicSettings ogs = new OverrideGraphicSettings();
             ogs.SetSurfaceForegroundPatternColor(color);
@@ -26,7 +26,7 @@ namespace ZenveRix
         /// <summary>
         /// Тонкий объем по замкнутому плоскому контуру, выдавленный по его нормали.
         /// </summary>
-        public static Solid bsr(List<Curve> closedLoop, double thickness)
+        public static Solid CreateThinSolid(List<Curve> closedLoop, double thickness)
         {
             XYZ a = closedLoop[0].GetEndPoint(1) - closedLoop[0].GetEndPoint(0);
             XYZ b = closedLoop[1].GetEndPoint(1) - closedLoop[1].GetEndPoint(0);
@@ -38,7 +38,7 @@ namespace ZenveRix
         /// <summary>
         /// Шар: полуокружность в плоскости XZ вращается вокруг оси Z центра.
         /// </summary>
-        public static Solid bsq(XYZ centre, double r)
+        public static Solid CreateSphere(XYZ centre, double r)
         {
             Frame frame = new Frame(centre, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
             List<Curve> profile = new List<Curve>();
@@ -54,7 +54,7 @@ namespace ZenveRix
         /// <summary>
         /// Наконечник стрелки: конус с вершиной tip, направленный по dir, радиус основания r, длина len.
         /// </summary>
-        public static Solid bsp(XYZ tip, XYZ dir, double r, double len)
+        public static Solid CreateArrowHead(XYZ tip, XYZ dir, double r, double len)
         {
             XYZ axis = dir.Normalize();
             XYZ perp = axis.CrossProduct(XYZ.BasisZ);
@@ -85,7 +85,7 @@ namespace ZenveRix
         /// <summary>
         /// True, когда точка задана и лежит на грани.
         /// </summary>
-        public static bool bsl(PlanarFace face, XYZ point)
+        public static bool IsPointOnFace(PlanarFace face, XYZ point)
         {
             if (point == null)
                 return false;

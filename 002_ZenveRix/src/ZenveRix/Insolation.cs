@@ -154,7 +154,7 @@ namespace ZenveRix
            
 
             Resourse.model = new Model(document, uiapp, Resourse.font, Resourse.info);
-            Resourse.model.TestСomputerСharacteristics();
+            Resourse.model.TestComputerCharacteristics();
 
             // The panel reaches the model only through this handler and ExternalEvent, so model
             // work runs in Revit's API context instead of on the WPF thread.

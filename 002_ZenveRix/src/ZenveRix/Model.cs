@@ -199,7 +199,7 @@ namespace ZenveRix
         private IDictionary<int, IDictionary<UV, double>> diagrammDATA;
 
         /// <summary>
-        /// Ids hidden in the active view through OnDeleteObjectsContent, which col unhides on
+        /// Ids hidden in the active view through OnDeleteObjectsContent, which ClearAll unhides on
         /// disposal.
         /// </summary>
         private List<ElementId> invise_obj;
@@ -539,7 +539,7 @@ namespace ZenveRix
             return status;
         }
 
-        private List<ElementId> CreateСompass()
+        private List<ElementId> CreateCompass()
         {
             XYZ offset = selectAnalyseFace.point;
             List<Curve> list = new List<Curve>();
@@ -645,7 +645,7 @@ namespace ZenveRix
         /// Создает координатную сетку
         /// </summary>
         /// <returns>Возвращает id созданных объектов</returns>
-        private List<ElementId> CreateСoord()
+        private List<ElementId> CreateCoord()
         {
             PlanarFace face = selectAnalyseFace.face;
             XYZ xyz = face.FaceNormal;
@@ -672,17 +672,17 @@ namespace ZenveRix
             ids.Add(curve2.Id);
             // The marker solids are not in the returned list. They are removed later because
             // CreateElement names them with the temporary marker.
-            Solid smalsph7 = GeomUtils.bsq(face.Evaluate(new UV(0, 0)), 0.1);
+            Solid smalsph7 = GeomUtils.CreateSphere(face.Evaluate(new UV(0, 0)), 0.1);
             ge.Clear();
             ge.Add(smalsph7);
             ElementId smalsph7_elementId = CreateElement(ge);
             doc.ActiveView.SetElementOverrides(smalsph7_elementId, color_red);
-            Solid bigarc1 = GeomUtils.bsp(p2, p2.Subtract(p1), 0.5, 1);
+            Solid bigarc1 = GeomUtils.CreateArrowHead(p2, p2.Subtract(p1), 0.5, 1);
             ge.Clear();
             ge.Add(bigarc1);
             ElementId bigarc1_elementId = CreateElement(ge);
             doc.ActiveView.SetElementOverrides(bigarc1_elementId, color_red);
-            Solid bigarc2 = GeomUtils.bsp(p3, p3.Subtract(p1), 0.5, 1);
+            Solid bigarc2 = GeomUtils.CreateArrowHead(p3, p3.Subtract(p1), 0.5, 1);
             ge.Clear();
             ge.Add(bigarc2);
             ElementId bigarc2_elementId = CreateElement(ge);
@@ -745,7 +745,7 @@ namespace ZenveRix
                         result.Add(CreateLine(KoordLine));
                         curveList.Add(Autodesk.Revit.DB.Line.CreateBound(sector.sectorArc[i], center));
                         IList<GeometryObject> geometri = new List<GeometryObject>();
-                        Solid arc = GeomUtils.bsr(curveList, 0.001);
+                        Solid arc = GeomUtils.CreateThinSolid(curveList, 0.001);
                         geometri.Add(arc);
                         ElementId arcid = CreateElement(geometri);
                         doc.ActiveView.SetElementOverrides(arcid, color);
@@ -1369,18 +1369,18 @@ namespace ZenveRix
                     solidFill = fillPatternElem;
             }
 
-            color_gray = GeomUtils.bsk(new Autodesk.Revit.DB.Color(100, 100, 100), 50, solidFill);
-            color_black = GeomUtils.bsk(new Autodesk.Revit.DB.Color(0, 0, 0), 0, solidFill);
-            color_darkgreen = GeomUtils.bsk(new Autodesk.Revit.DB.Color(0, 100, 0), 50, solidFill);
-            color_darkred = GeomUtils.bsk(new Autodesk.Revit.DB.Color(100, 0, 0), 50, solidFill);
-            color_blue = GeomUtils.bsk(new Autodesk.Revit.DB.Color(0, 0, 255), 50, solidFill);
-            color_green = GeomUtils.bsk(new Autodesk.Revit.DB.Color(0, 255, 0), 50, solidFill);
-            color_lightblue = GeomUtils.bsk(new Autodesk.Revit.DB.Color(0, 191, 255), 80, solidFill);
-            color_pink = GeomUtils.bsk(new Autodesk.Revit.DB.Color(255, 0, 255), 0, solidFill);
-            color_red = GeomUtils.bsk(new Autodesk.Revit.DB.Color(255, 0, 0), 50, solidFill);
-            color_yellow = GeomUtils.bsk(new Autodesk.Revit.DB.Color(255, 255, 0), 50, solidFill);
+            color_gray = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(100, 100, 100), 50, solidFill);
+            color_black = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(0, 0, 0), 0, solidFill);
+            color_darkgreen = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(0, 100, 0), 50, solidFill);
+            color_darkred = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(100, 0, 0), 50, solidFill);
+            color_blue = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(0, 0, 255), 50, solidFill);
+            color_green = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(0, 255, 0), 50, solidFill);
+            color_lightblue = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(0, 191, 255), 80, solidFill);
+            color_pink = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(255, 0, 255), 0, solidFill);
+            color_red = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(255, 0, 0), 50, solidFill);
+            color_yellow = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(255, 255, 0), 50, solidFill);
 
-            color_black_text = GeomUtils.bsk(new Autodesk.Revit.DB.Color(0, 0, 0), 0, solidFill);
+            color_black_text = GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(0, 0, 0), 0, solidFill);
             color_black_text.SetProjectionLineWeight(7);
             color_black_text.SetCutLineWeight(7);
 
@@ -1388,9 +1388,9 @@ namespace ZenveRix
             foreach (KeyValuePair<double, System.Windows.Media.Color> pair in Resourse.SCALES[0].getPallete())
             {
                 System.Windows.Media.Color color = pair.Value;
-                // 255 - A turns the palette alpha into the value passed to GeomUtils.bsk, so an
-                // opaque colour (A = 255) passes 0.
-                other_colors.Add(pair.Key, GeomUtils.bsk(new Autodesk.Revit.DB.Color(color.R, color.G, color.B), 255 - color.A, solidFill));
+                // 255 - A turns the palette alpha into the transparency passed to
+                // GeomUtils.CreateColorOverride, so an opaque colour (A = 255) passes 0.
+                other_colors.Add(pair.Key, GeomUtils.CreateColorOverride(new Autodesk.Revit.DB.Color(color.R, color.G, color.B), 255 - color.A, solidFill));
             }
 
             colorSettings = new AnalysisDisplayColorSettings();
@@ -1445,12 +1445,12 @@ namespace ZenveRix
         /// <summary>
         /// Удаляет все временные объекты и диаграмму
         /// </summary>
-        private void col()
+        private void ClearAll()
         {
-            // DeletуDiagramm clears displayStyle and sfm once its transaction starts, so the
+            // DeleteDiagramm clears displayStyle and sfm once its transaction starts, so the
             // transaction below usually only unhides the objects hidden by OnDeleteObjectsContent.
             DeleteAllTemp();
-            DeletуDiagramm();
+            DeleteDiagramm();
             if (t != null && t.HasStarted())
                 t.RollBack();
             t = new Transaction(doc, "Clear");
@@ -1565,12 +1565,12 @@ namespace ZenveRix
                     uiapp.ActiveUIDocument.ActiveView.ShowActiveWorkPlane();
                     XYZ xyz = null;
                     // xyz starts as null, so the user is asked at least once, and again until
-                    // GeomUtils.bsl accepts the point.
+                    // GeomUtils.IsPointOnFace accepts the point.
                     // Escape ends the pick with an exception; the temporary work plane is rolled
                     // back either way.
                     try
                     {
-                        while (!GeomUtils.bsl(geometryPlanarFace2, xyz))
+                        while (!GeomUtils.IsPointOnFace(geometryPlanarFace2, xyz))
                         {
                             xyz = uiapp.ActiveUIDocument.Selection.PickPoint(ObjectSnapTypes.WorkPlaneGrid, "Please pick a point on the plane defined by the selected face");
                         }
@@ -1708,7 +1708,7 @@ namespace ZenveRix
         /// <summary>
         /// Удаляет диаграмму
         /// </summary>
-        public void DeletуDiagramm()
+        public void DeleteDiagramm()
         {
             if (t != null && t.HasStarted())
                 t.RollBack();
@@ -1955,7 +1955,7 @@ namespace ZenveRix
                     return;
                 doc.ActiveView.HideElements(id_remember);
                 t.Commit();
-                // Only when isInvis is set are the ids remembered in invise_obj, so that col
+                // Only when isInvis is set are the ids remembered in invise_obj, so that ClearAll
                 // unhides them on disposal.
                 if (isInvis) invise_obj.AddRange(id_remember);
             }
@@ -2190,7 +2190,7 @@ namespace ZenveRix
 
             // The previous result manager and style are deleted first, and a new manager is
             // created for the loaded values.
-            DeletуDiagramm();
+            DeleteDiagramm();
             sfm = SpatialFieldManager.CreateSpatialFieldManager(doc.ActiveView, 1);
 
             string string_resSchema = "Продолжительность инсоляции";
@@ -2279,7 +2279,7 @@ namespace ZenveRix
             {
                 // Removes temporary objects and the diagram and unhides hidden objects, each in
                 // its own transaction.
-                col();
+                ClearAll();
             }
         }
 

@@ -215,8 +215,8 @@ namespace ZenveRix
             List<SectorType> states = GetSunStates(point, face.FaceNormal, sun, GetObstacles(face, elementFaces), wnd_solids, ref rays);
 
             List<ElementId> ids = new List<ElementId>();
-            ids.AddRange(CreateСompass());
-            ids.AddRange(CreateСoord());
+            ids.AddRange(CreateCompass());
+            ids.AddRange(CreateCoord());
 
             // Один сектор на серию шагов одного состояния; точки дуги на 0.9 радиуса компаса
             XYZ offset = selectAnalyseFace.point;
@@ -319,7 +319,7 @@ namespace ZenveRix
         /// <summary>
         /// Замер скорости: миллисекунды на одну проверку луча по граням зданий
         /// </summary>
-        public void TestСomputerСharacteristics()
+        public void TestComputerCharacteristics()
         {
             const int qTestRays = 50;
             Stopwatch timer = new Stopwatch();

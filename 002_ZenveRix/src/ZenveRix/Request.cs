@@ -102,7 +102,7 @@ namespace ZenveRix
         private void Diagramm()
         {
             m_Model.DeleteAllTemp();
-            DeletуDiagramm();
+            DeleteDiagramm();
 
             m_Parent.GetCalcType();
             m_Model.DrawInsolFaces();
@@ -120,11 +120,11 @@ namespace ZenveRix
                 m_Parent.DiagrammOnClick();
         }
 
-        private void DeletуDiagramm()
+        private void DeleteDiagramm()
         {
             m_Parent.HiddenDiagrammScale();
             m_Parent.UpdateColorScales();
-            m_Model.DeletуDiagramm();
+            m_Model.DeleteDiagramm();
         }
         private void CheckEntityButton()
         {
@@ -160,7 +160,7 @@ namespace ZenveRix
                         {
                             m_Model.DeleteAllTemp();
 
-                            DeletуDiagramm();
+                            DeleteDiagramm();
                             m_Parent.ClearInfo();
                         }
                         break;
@@ -176,7 +176,7 @@ namespace ZenveRix
                     case RequestId.OpenDiagrammData: //7
                         {
                             m_Model.DeleteAllTemp();
-                            DeletуDiagramm();
+                            DeleteDiagramm();
                             m_Model.TimePrediction();
                             m_Model.OpenDiagrammData();
                             break;
@@ -184,26 +184,26 @@ namespace ZenveRix
 
                     case RequestId.SelectObjectsContent:
                         {
-                            DeletуDiagramm();
+                            DeleteDiagramm();
                             m_Model.ClearSelectedElements();
                             m_Model.TimePrediction();
                             break;
                         }
                     case RequestId.OnClickSelectObjectsContent:
                         {
-                            DeletуDiagramm();
+                            DeleteDiagramm();
                             m_Model.OnClickSelectObjectsContent();
                             m_Model.TimePrediction();
                             break;
                         }
                     case RequestId.DeleteSelectedObjectsContent:
                         {
-                            DeletуDiagramm();
+                            DeleteDiagramm();
                             m_Model.TimePrediction();
                             break;
                         }
                     case RequestId.PropertyPrediction:
-                        DeletуDiagramm();
+                        DeleteDiagramm();
                         m_Model.PropertyPrediction();
                         break;
 
@@ -212,14 +212,14 @@ namespace ZenveRix
 
                     case RequestId.DeleteSelectedObjectsContent3:
                         {
-                            DeletуDiagramm();
+                            DeleteDiagramm();
                             m_Model.OnDeleteObjectsContent(true);
                             m_Model.TimePrediction();
                             break;
                         }
                     case RequestId.DeleteSelectedObjectsContent2:
                         {
-                            DeletуDiagramm();
+                            DeleteDiagramm();
                             m_Model.OnDeleteObjectsContent(false);
                             m_Model.TimePrediction();
                             break;
@@ -237,7 +237,7 @@ namespace ZenveRix
             catch (Exception)
             {
                 m_Model.DeleteAllTemp();
-                DeletуDiagramm();
+                DeleteDiagramm();
                 m_Parent.ClearInfo();
                 m_Parent.Loading(false);
             }
