@@ -41,7 +41,7 @@ class VFont
 
                 // Appends a point and widens the tracked extents; heigth is kept across all
                 // symbols, so it ends up as the tallest point in the font.
-                void o_p(List<UV> list, double x, double y)
+                void add_point(List<UV> list, double x, double y)
                 {
                     list.Add(new UV(x, y));
                     if (heigth < y) { heigth = y; }
@@ -115,31 +115,30 @@ class VFont
                                 min_x = 0.0;
                                 for (i = 0; i < sl.Count; i++)
                                 {
-                                    string s1 = sl[i];
+                                    string shapeToken = sl[i];
                                     // A two-character token with a leading '0' is a code written in
                                     // hex, e.g. "08" is code 8 and "0C" code 12.
-                                    if (s1.Length == 2 && s1[0] == '0' && Uri.IsHexDigit(s1[1])) { s1 = Convert.ToInt32(s1, 16).ToString(); }
+                                    if (shapeToken.Length == 2 && shapeToken[0] == '0' && Uri.IsHexDigit(shapeToken[1])) { shapeToken = Convert.ToInt32(shapeToken, 16).ToString(); }
                                     // Code 0 ends the symbol; the final pen X is stored as the
                                     // symbol's advance width.
-                                    if (s1 == "0") { pp.Add(new UV(X, Y)); break; }
-                                    if (s1 == "1") { dec = true; continue; }
-                                    if (s1 == "2") { dec = false; continue; }
+                                    if (shapeToken == "0") { pp.Add(new UV(X, Y)); break; }
+                                    if (shapeToken == "1") { dec = true; continue; }
+                                    if (shapeToken == "2") { dec = false; continue; }
                                     // Codes 3 and 4 divide or multiply the running scale by the
                                     // next token, e.g. 4 then 2 doubles every later offset.
-                                    if (s1 == "3") { i += 1; s = double.Parse(sl[i]); coef /= s; continue; }
-                                    if (s1 == "4") { i += 1; s = double.Parse(sl[i]); coef *= s; continue; }
-                                    if (s1 == "5") { pre_s = new UV(X, Y); continue; }
-                                    if (s1 == "6") { X = pre_s.U; Y = pre_s.V; continue; }
+                                    if (shapeToken == "3") { i += 1; s = double.Parse(sl[i]); coef /= s; continue; }
+                                    if (shapeToken == "4") { i += 1; s = double.Parse(sl[i]); coef *= s; continue; }
+                                    if (shapeToken == "5") { pre_s = new UV(X, Y); continue; }
+                                    if (shapeToken == "6") { X = pre_s.U; Y = pre_s.V; continue; }
 
                                     // Code 7 draws a previously loaded symbol at the pen; its last
                                     // point is left out. spp stays null when the code is unknown
                                     // (not defined earlier in the file), and nothing is drawn.
-                                    if (s1 == "7")
+                                    if (shapeToken == "7")
                                     {
                                         i += 1;
-                                        string s2 = sl[i];
-                                        if (hexc_is_used) { sindex = int.Parse(s2, System.Globalization.NumberStyles.HexNumber); }
-                                        else { sindex = int.Parse(s2); }
+                                        if (hexc_is_used) { sindex = int.Parse(sl[i], System.Globalization.NumberStyles.HexNumber); }
+                                        else { sindex = int.Parse(sl[i]); }
                                         pmi = 0;
                                         List<UV> spp = null;
                                         if (pSymbs.ContainsKey(sindex)) { spp = pSymbs[sindex].pSymb; }
@@ -151,84 +150,82 @@ class VFont
                                                 {
                                                     temp = new UV(X, Y);
                                                     new_pos = spp[pmi] * coef + temp;
-                                                    o_p(pp, new_pos.U, new_pos.V);
+                                                    add_point(pp, new_pos.U, new_pos.V);
                                                 }
                                             }
                                         }
                                         continue;
                                     }
-                                    if (s1 == "8")
+                                    if (shapeToken == "8")
                                     {
                                         i += 1;
                                         // Code 8 is one relative move; a segment from old to new
                                         // pen is added only while drawing is on.
-                                        List<string> s3 = Module1.SplitKeepingGroups(sl[i], ',', '"', '"');
-                                        if (s3.Count >= 2)
+                                        List<string> moveArgs = Module1.SplitKeepingGroups(sl[i], ',', '"', '"');
+                                        if (moveArgs.Count >= 2)
                                         {
                                             if (dec)
                                             {
-                                                o_p(pp, X, Y);
+                                                add_point(pp, X, Y);
                                             }
-                                            X = (double.Parse(s3[0]) * coef + X);
-                                            Y = (double.Parse(s3[1]) * coef + Y);
+                                            X = (double.Parse(moveArgs[0]) * coef + X);
+                                            Y = (double.Parse(moveArgs[1]) * coef + Y);
                                             if (dec)
                                             {
-                                                o_p(pp, X, Y);
+                                                add_point(pp, X, Y);
                                             }
                                         }
                                         continue;
                                     }
-                                    if (s1 == "9")
+                                    if (shapeToken == "9")
                                     {
                                         // Code 9 reads relative moves until a token made only of
                                         // digits, i.e. the next plain code.
                                         int j = i + 1;
                                         if (j < sl.Count)
-                                            for (j = j; j < sl.Count && sl[j].Trim("1234567890".ToCharArray()).Length != 0; j++)
+                                            for (; j < sl.Count && sl[j].Trim("1234567890".ToCharArray()).Length != 0; j++)
                                             {
                                                 i += 1;
-                                                string s4 = sl[i];
-                                                List<string> s5 = Module1.SplitKeepingGroups(s4, ',', '"', '"');
-                                                if (s5.Count >= 2)
+                                                List<string> moveArgs = Module1.SplitKeepingGroups(sl[i], ',', '"', '"');
+                                                if (moveArgs.Count >= 2)
                                                 {
                                                     if (dec)
                                                     {
-                                                        o_p(pp, X, Y);
+                                                        add_point(pp, X, Y);
                                                     }
-                                                    X = (double.Parse(s5[0]) * coef + X);
-                                                    Y = (double.Parse(s5[1]) * coef + Y);
+                                                    X = (double.Parse(moveArgs[0]) * coef + X);
+                                                    Y = (double.Parse(moveArgs[1]) * coef + Y);
                                                     if (dec)
                                                     {
-                                                        o_p(pp, X, Y);
+                                                        add_point(pp, X, Y);
                                                     }
                                                 }
                                             }
                                         continue;
                                     }
-                                    if (s1 == "10")
+                                    if (shapeToken == "10")
                                     {
                                         i += 1;
-                                        string s6 = sl[i];
-                                        List<string> s7 = Module1.SplitKeepingGroups(s6, ',', '"', '"');
-                                        if (s7.Count >= 2)
+                                        List<string> arcArgs = Module1.SplitKeepingGroups(sl[i], ',', '"', '"');
+                                        if (arcArgs.Count >= 2)
                                         {
                                             // Code 10 is an octant arc: radius, then a digit pair
                                             // for start octant and octant span, with a leading '-'
                                             // for clockwise. A missing span digit is padded with 0,
                                             // a 0 start octant means 8 (360 degrees) and a 0 span
                                             // means 8 octants (the full circle).
-                                            r = double.Parse(s7[0]) * coef;
-                                            string s8 = s7[1];
-                                            neg = s8[0] == '-';
+                                            r = double.Parse(arcArgs[0]) * coef;
+                                            string octants = arcArgs[1];
+                                            neg = octants[0] == '-';
                                             if (neg)
-                                            { if (s8.Length < 4) { s8 += "0"; } }
+                                            { if (octants.Length < 4) { octants += "0"; } }
                                             else
-                                            { if (s8.Length < 3) { s8 += "0"; } }
-                                            string s9;
-                                            if (neg) { s9 = "" + s8[2]; }
-                                            else { s9 = "" + s8[1]; }
-                                            if (s9 == "0") { s9 = "8"; }
-                                            if (s9 == "0") { angle_step = 8; } else { angle_step = double.Parse(s9); }
+                                            { if (octants.Length < 3) { octants += "0"; } }
+                                            string octantDigit;
+                                            if (neg) { octantDigit = "" + octants[2]; }
+                                            else { octantDigit = "" + octants[1]; }
+                                            if (octantDigit == "0") { octantDigit = "8"; }
+                                            if (octantDigit == "0") { angle_step = 8; } else { angle_step = double.Parse(octantDigit); }
 
                                             arange = angle_step * 45.0;
                                             angle = arange * M_PI / 180.0;
@@ -236,24 +233,24 @@ class VFont
                                             // placed around it.
                                             X -= (Math.Cos(angle) * r);
                                             Y -= (Math.Sin(angle) * r);
-                                            if (neg) { s9 = "" + s8[3]; }
-                                            else { s9 = "" + s8[2]; }
-                                            if (s9 == "0") { s9 = "8"; }
+                                            if (neg) { octantDigit = "" + octants[3]; }
+                                            else { octantDigit = "" + octants[2]; }
+                                            if (octantDigit == "0") { octantDigit = "8"; }
                                             // Example: "13" starts at 45 degrees and stops at 45 +
                                             // 3*45 = 180; points are stepped every 30 degrees while
                                             // a step stays short of the stop, then the last leg
                                             // goes to the exact stop angle.
-                                            double angle_stop = double.Parse(s9) * (neg ? -45 : 45) + arange;
+                                            double angle_stop = double.Parse(octantDigit) * (neg ? -45 : 45) + arange;
                                             while (neg ? arange - 30.0 > angle_stop : arange + 30.0 < angle_stop)
                                             {
-                                                if (dec) { angle = arange * M_PI / 180.0; o_p(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y); }
+                                                if (dec) { angle = arange * M_PI / 180.0; add_point(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y); }
                                                 arange += (neg ? -30.0 : 30.0);
-                                                if (dec) { angle = arange * M_PI / 180.0; o_p(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y); }
+                                                if (dec) { angle = arange * M_PI / 180.0; add_point(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y); }
                                             }
                                             if (dec)
                                             {
-                                                angle = arange * M_PI / 180.0; o_p(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y);
-                                                angle = angle_stop * M_PI / 180.0; o_p(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y);
+                                                angle = arange * M_PI / 180.0; add_point(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y);
+                                                angle = angle_stop * M_PI / 180.0; add_point(pp, Math.Cos(angle) * r + X, Math.Sin(angle) * r + Y);
                                             }
                                             // The pen ends at the stop angle.
                                             angle = angle_stop * M_PI / 180.0;
@@ -262,20 +259,19 @@ class VFont
                                         }
                                         continue;
                                     }
-                                    if (s1 == "11") { i += 1; continue; }
-                                    if (s1 == "12")
+                                    if (shapeToken == "11") { i += 1; continue; }
+                                    if (shapeToken == "12")
                                     {
                                         i += 1;
-                                        string s10 = sl[i];
-                                        List<string> s11 = Module1.SplitKeepingGroups(s10, ',', '"', '"');
+                                        List<string> bulgeArgs = Module1.SplitKeepingGroups(sl[i], ',', '"', '"');
                                         // Code 12 is a bulge arc: x, y offset and a bulge where
                                         // 127 gives a half circle; chord length and sagitta give
                                         // the radius.
-                                        if (s11.Count > 2)
+                                        if (bulgeArgs.Count > 2)
                                         {
-                                            now_s = new UV(double.Parse(s11[0]) * coef + X, double.Parse(s11[1]) * coef + Y);
+                                            now_s = new UV(double.Parse(bulgeArgs[0]) * coef + X, double.Parse(bulgeArgs[1]) * coef + Y);
                                             now_r = new UV(now_s.U, now_s.V);
-                                            bulge = double.Parse(s11[2]);
+                                            bulge = double.Parse(bulgeArgs[2]);
                                             scale = Math.Sqrt(Math.Pow(Y - now_r.V, 2.0) + Math.Pow(X - now_s.U, 2.0));
                                             arc_len = Math.Abs(bulge) * scale / 254.0;
                                             // Radius from chord c and sagitta h: r = c^2/(8h) +
@@ -300,7 +296,7 @@ class VFont
                                             s = Math.Asin(scale / (r * 2.0)) * 2.0 * 180.0 / M_PI;
                                             for (angle_step = 30.0; angle_step <= s; angle_step += 30.0)
                                             {
-                                                if (dec) { o_p(pp, curr_pos.U, curr_pos.V); }
+                                                if (dec) { add_point(pp, curr_pos.U, curr_pos.V); }
                                                 end1 = curr_pos - arc_center;
                                                 if (bulge > 0) { angle = 30.0; } else { angle = 330.0; }
 
@@ -310,12 +306,12 @@ class VFont
 
                                                 curr_pos = new UV(Y - Math.Sin(angle) * end1.V, Math.Cos(angle) * end1.V + X);
                                                 curr_pos = curr_pos + arc_center;
-                                                if (dec) { o_p(pp, curr_pos.U, curr_pos.V); }
+                                                if (dec) { add_point(pp, curr_pos.U, curr_pos.V); }
                                             }
                                             if (dec)
                                             {
-                                                o_p(pp, curr_pos.U, curr_pos.V);
-                                                o_p(pp, now_s.U, now_s.V);
+                                                add_point(pp, curr_pos.U, curr_pos.V);
+                                                add_point(pp, now_s.U, now_s.V);
                                             }
                                             X = now_s.U;
                                             Y = now_s.V;
@@ -326,26 +322,26 @@ class VFont
                                     // A token of hex digits starting with '0' is a packed vector:
                                     // the middle digits give length and the last hex digit a
                                     // direction in 22.5 degree steps (0 = +X, 4 = +Y).
-                                    if (s1.Length > 0 && s1[0] == '0' && s1.Trim("0123456789ABCDEFabcdef".ToCharArray()).Length == 0)
+                                    if (shapeToken.Length > 0 && shapeToken[0] == '0' && shapeToken.Trim("0123456789ABCDEFabcdef".ToCharArray()).Length == 0)
                                     {
                                         arc_len = 0.0;
-                                        if (s1.Length > 1)
+                                        if (shapeToken.Length > 1)
                                         {
                                             // Strips the leading '0' and the direction digit; the
                                             // length is hex like the whole token.
-                                            string ls = s1.Substring(1, s1.Length - 2);
+                                            string ls = shapeToken.Substring(1, shapeToken.Length - 2);
                                             arc_len = int.Parse(ls, System.Globalization.NumberStyles.HexNumber) * coef;
                                         }
-                                        string s_a = "" + s1[s1.Length - 1];
+                                        string s_a = "" + shapeToken[shapeToken.Length - 1];
                                         pre_r = new UV(arc_len, 0.0);
                                         angle = int.Parse(s_a, System.Globalization.NumberStyles.HexNumber) * 22.5 * M_PI / 180.0;
                                         double sin_u = Math.Sin(angle) * pre_r.U;
                                         double cos_u = Math.Cos(angle) * pre_r.U;
                                         pre_r = new UV(cos_u - Math.Sin(angle) * pre_r.V, Math.Cos(angle) * pre_r.V + sin_u);
-                                        if (dec) { o_p(pp, X, Y); }
+                                        if (dec) { add_point(pp, X, Y); }
                                         X += pre_r.U;
                                         Y += pre_r.V;
-                                        if (dec) { o_p(pp, X, Y); }
+                                        if (dec) { add_point(pp, X, Y); }
                                         continue;
                                     }
                                 }
