@@ -104,8 +104,8 @@ namespace ZenveRix
                 typeof(Insolation).Assembly.Location,
                 string.Format("{0}.{1}", "ZenveRix", "Insolation_Command"))
             {
-                Image = (System.Windows.Media.ImageSource)Module1.GetIcon(System.IO.Path.Combine(m_AssemblyDirectory, pathIco)),
-                LargeImage = (System.Windows.Media.ImageSource)Module1.GetIcon(System.IO.Path.Combine(m_AssemblyDirectory, pathIco))
+                Image = Module1.GetIcon(System.IO.Path.Combine(m_AssemblyDirectory, pathIco)),
+                LargeImage = Module1.GetIcon(System.IO.Path.Combine(m_AssemblyDirectory, pathIco))
             };
             // Revit resolves this class by name from the assembly, so commandAvail must name a
             // public IExternalCommandAvailability type in the ZenveRix namespace.
@@ -126,29 +126,28 @@ namespace ZenveRix
             Document document = uiapp.ActiveUIDocument.Document;
             // A model type of 2 switches the panel into its generalized mode; every other value
             // switches it off.
-            Byte b = AnalyticalViewEntityManager.GetModelTypeProperty(document.ActiveView) == 2 ? (byte)1: (byte)0;
-            Resourse.info.VisibleGeneralized(b != 0);
+            Resourse.info.VisibleGeneralized(AnalyticalViewEntityManager.GetModelTypeProperty(document.ActiveView) == 2);
             
             // This GUID is also used by the availability check and the visibility handler. It must
             // stay identical in all three places, or they stop referring to the same pane.
             Guid guid = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
             DockablePaneId dpId = new DockablePaneId(guid);
-            ((UIApplication)sender).GetDockablePane(dpId).Hide();
+            uiapp.GetDockablePane(dpId).Hide();
             // Schedules and sheets have no sun settings; no model is built for them, and the pane
             // cannot be shown there.
             if (document.ActiveView.SunAndShadowSettings == null)
                 return;
 
-            String tl = document.ActiveView.SunAndShadowSettings.ProjectLocationName;
-            double l = document.ActiveView.SunAndShadowSettings.Latitude;
-            Resourse.info.SetProjLocations(l, tl);
+            String locationName = document.ActiveView.SunAndShadowSettings.ProjectLocationName;
+            double latitude = document.ActiveView.SunAndShadowSettings.Latitude;
+            Resourse.info.SetProjLocations(latitude, locationName);
 
 
             // The old model is released before a new one is built for the new document and view,
             // so the two never coexist.
-            if (Resourse.model!=null&&Resourse.model is IDisposable) 
+            if (Resourse.model!=null) 
             {
-                ((IDisposable)Resourse.model).Dispose();
+                Resourse.model.Dispose();
             }
 
            
@@ -173,13 +172,12 @@ namespace ZenveRix
         }
         public void OnDockableFrameVisibilityChanged(object sender, DockableFrameVisibilityChangedEventArgs e) 
         {
-            Boolean isShown = true;
             UIApplication uiapp = (UIApplication)sender;
             Guid guid = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
             DockablePaneId dpId = new DockablePaneId(guid);
             // Resets the panel only when this pane becomes shown; hiding it, or another pane,
             // leaves the panel state as it is.
-            if (e.PaneId.Guid == guid && uiapp.GetDockablePane(dpId).IsShown() == isShown)
+            if (e.PaneId.Guid == guid && uiapp.GetDockablePane(dpId).IsShown())
             {
                 Resourse.info.ToDefault();
             }
@@ -202,47 +200,47 @@ namespace ZenveRix
         {
             Resourse.CLOSE_WIN = new BitmapImage();
             Resourse.CLOSE_WIN.BeginInit();
-            string img3 = path + "\\close_win.png";
+            string fileName = path + "\\close_win.png";
             Resourse.CLOSE_WIN.UriSource = new Uri(
-              System.IO.Path.Combine(m_AssemblyDirectory,img3));
+              System.IO.Path.Combine(m_AssemblyDirectory,fileName));
             Resourse.CLOSE_WIN.EndInit();
 
 
             Resourse.POPUP = new BitmapImage();
             Resourse.POPUP.BeginInit();
-            img3 = path + "\\popup.png";
+            fileName = path + "\\popup.png";
             Resourse.POPUP.UriSource = new Uri(
-              System.IO.Path.Combine(m_AssemblyDirectory, img3));
+              System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             Resourse.POPUP.EndInit();
 
 
             Resourse.SHOW = new BitmapImage();
             Resourse.SHOW.BeginInit();
-            img3 = path + "\\show.png";
+            fileName = path + "\\show.png";
             Resourse.SHOW.UriSource = new Uri(
-              System.IO.Path.Combine(m_AssemblyDirectory, img3));
+              System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             Resourse.SHOW.EndInit();
 
 
             Resourse.HIDE = new BitmapImage();
             Resourse.HIDE.BeginInit();
-            img3 = path + "\\hide.png";
+            fileName = path + "\\hide.png";
             Resourse.HIDE.UriSource = new Uri(
-              System.IO.Path.Combine(m_AssemblyDirectory, img3));
+              System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             Resourse.HIDE.EndInit();
 
             BitmapImage img; 
             img=new BitmapImage();
             img.BeginInit();
-             img3 = path + "\\objects.png";
-            img.UriSource = new Uri(    System.IO.Path.Combine(m_AssemblyDirectory, img3));
+             fileName = path + "\\objects.png";
+            img.UriSource = new Uri(    System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.SEL_OBJ.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\objects_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\objects_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.SEL_OBJ.Add(false, img);
 
@@ -250,163 +248,163 @@ namespace ZenveRix
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\faces.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\faces.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.SEL_FACES.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\faces_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\faces_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.SEL_FACES.Add(false, img);
 
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\FontUp.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\FontUp.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.FONT_UP.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\FontUp_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\FontUp_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.FONT_UP.Add(false, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\FontDown.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\FontDown.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.FONT_DOWN.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\FontDown_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\FontDown_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.FONT_DOWN.Add(false, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\diagramma.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\diagramma.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.DGRM.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\diagramma_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\diagramma_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.DGRM.Add(false, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\analise.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\analise.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.INSOLATE.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\analise_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\analise_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.INSOLATE.Add(false, img);
 
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\stop.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\stop.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.STOP.Add(true, img);
 
             // STOP has no "_tr" variant, so both states use stop.png.
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\stop.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\stop.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.STOP.Add(false, img);
 
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\save.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\save.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.SAVECALC.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\save_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\save_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.SAVECALC.Add(false, img);
 
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\open.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\open.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.OPENCALC.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\open_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\open_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.OPENCALC.Add(false, img);
 
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\delete.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\delete.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.DELETECALC.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\delete_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\delete_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.DELETECALC.Add(false, img);
 
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\del.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\del.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.DEL_EDGE.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\del_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\del_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.DEL_EDGE.Add(false, img);
 
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\invis.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\invis.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.INVIS_EDGE.Add(true, img);
 
             img = new BitmapImage();
             img.BeginInit();
-            img3 =  path + "\\invis_tr.png";
-            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, img3));
+            fileName =  path + "\\invis_tr.png";
+            img.UriSource = new Uri(System.IO.Path.Combine(m_AssemblyDirectory, fileName));
             img.EndInit();
             Resourse.INVIS_EDGE.Add(false, img);
         }
@@ -452,14 +450,13 @@ namespace ZenveRix
         public bool IsCommandAvailable(UIApplication uiApp, CategorySet selectedCategories)
         {
             int result;
-            bool isAvailbe = true;
             
 
             Guid docPanelId = new Guid("{6FFBF500-905D-4D6B-8094-034273E097CE}");
             DockablePaneId dpId = new DockablePaneId(docPanelId);
             // The check against the pane comes before the view checks, so a shown pane disables
             // the command even when no document is open.
-            if (uiApp.GetDockablePane(dpId).IsShown() == isAvailbe)
+            if (uiApp.GetDockablePane(dpId).IsShown())
             {
                 return false;
             }
@@ -467,17 +464,13 @@ namespace ZenveRix
             if (uiApp.ActiveUIDocument != null && uiApp.ActiveUIDocument.Document != null && uiApp.ActiveUIDocument.Document.ActiveView != null)
             {
                 int mType = AnalyticalViewEntityManager.GetModelTypeProperty(uiApp.ActiveUIDocument.Document.ActiveView);
-                Boolean mx = (mType== 2||  mType==1) ?  true: false;
+                Boolean isAnalyticalType = mType== 2||  mType==1;
                 
                 // If GetModelName returns null, the Contains call below throws, so availability
                 // depends on it returning a string.
-                string type = AnalyticalViewEntityManager.GetModelName(uiApp.ActiveUIDocument.Document.ActiveView);
+                string modelName = AnalyticalViewEntityManager.GetModelName(uiApp.ActiveUIDocument.Document.ActiveView);
 
-                string text = "[mini]";
-
-
-
-                if (type.Contains(text) && mx)
+                if (modelName.Contains("[mini]") && isAnalyticalType)
                 {
                     result = 1;
                 }
@@ -490,7 +483,7 @@ namespace ZenveRix
             {
                 return false;
             }
-            return result != 0 ? true : false;
+            return result != 0;
         }
     }
 
