@@ -57,7 +57,6 @@ partial class ColorScale
         // Integer division truncates the band height, so the bands may not fill the full 150: with
         // 7 entries each band is 21 high and they cover 147.
         int maxY = (int)(ret.Height/pallete.Count);
-        List<Canvas> mapArr = new List<Canvas>();
         int step = 0;
         foreach (KeyValuePair<double, Color> row in pallete) 
         {
@@ -66,18 +65,16 @@ partial class ColorScale
               map.Width = maxX;
 
               double tp = step * maxY;
-              double lp = 0;
               Canvas.SetTop(map, tp);
-              Canvas.SetLeft(map, lp);
+              Canvas.SetLeft(map, 0);
 
-              mapArr.Add(map);
               ret.Children.Add(map);
 
 
-              Color yourClr = (Color)row.Value;
+              Color bandColor = row.Value;
             // Alpha is dropped here, so every band is drawn opaque whatever the stored colour's
             // alpha.
-            mapArr[step].Background = new SolidColorBrush(Color.FromRgb(yourClr.R, yourClr.G, yourClr.B));
+            map.Background = new SolidColorBrush(Color.FromRgb(bandColor.R, bandColor.G, bandColor.B));
 
             Canvas map1 = new Canvas(); 
             map1.Background = System.Windows.Media.Brushes.White;
@@ -87,10 +84,7 @@ partial class ColorScale
             Label l1 = new Label();
             // AddColor always adds to both dictionaries with the same key, so this lookup finds a
             // text for every palette key.
-            string vl = texts[row.Key];
-            string tmp = " - ";
-            string r1 = row.Key.ToString() + tmp;
-            l1.Content = r1+vl;
+            l1.Content = row.Key.ToString() + " - " + texts[row.Key];
             Module1.SetlineSpacing(l1);
 
             Canvas.SetTop(map1, tp);

@@ -28,8 +28,7 @@ namespace garroNex_Insolation_Mini
         /// Copies the control's current height onto the host, so call this after sizing the box.
         /// </summary>
         public WindowsFormsHost ToWPF() {
-            WindowsFormsHost temp = wrapper;
-            temp.Height = this.Height;
+            wrapper.Height = this.Height;
             return wrapper;
         }
 
