@@ -334,14 +334,9 @@ namespace ZenveRix
             // user sees it.
             TimeSpan time = timer.Elapsed;
 
-            int row = qRays;
-            int points = qPoints;
-            int faceCount = param.sel_faces.Count;
-            int q_oj = param.qO;
-            info_panel.SetInfo_DiagrammFromOutside(q_oj, faceCount, points, row, time);
-            TimeSpan time_work = timer.Elapsed;
+            info_panel.SetInfo_DiagrammFromOutside(param.qO, param.sel_faces.Count, qPoints, qRays, time);
 
-            info_panel.SetTimeFromOutside(time_work);
+            info_panel.SetTimeFromOutside(timer.Elapsed);
             info_panel.LoadingFromOutside(false);
             info_panel.CreateDiagramEnding();
             Thread.CurrentThread.Abort();
@@ -399,7 +394,7 @@ namespace ZenveRix
             XYZ planeNormal = plane.Normal;
 
             //проверяем параллельны ли линия и плоскость, если да то возвращаем пустоту, если нет то сохраняем параметры в переменную lineParameter
-            if ((Double)((planeNormal).DotProduct(lineDirection)) == 0)
+            if (planeNormal.DotProduct(lineDirection) == 0)
             {
                 *lineParameter = Double.NaN;
                 return null;
@@ -421,14 +416,12 @@ namespace ZenveRix
                 }
             }
 
-            XYZ resultFirstILD = result_point;
-
-            if (resultFirstILD.IsAlmostEqualTo(line.GetEndPoint(0)) || resultFirstILD.IsAlmostEqualTo(line.GetEndPoint(1)))
+            if (result_point.IsAlmostEqualTo(line.GetEndPoint(0)) || result_point.IsAlmostEqualTo(line.GetEndPoint(1)))
                 return result_point;
 
             double fullLocation = line.Length;
-            double firstPartLocation = Autodesk.Revit.DB.Line.CreateBound(resultFirstILD, line.GetEndPoint(0)).Length;
-            double secondPartLocation = Autodesk.Revit.DB.Line.CreateBound(resultFirstILD, line.GetEndPoint(1)).Length;
+            double firstPartLocation = Autodesk.Revit.DB.Line.CreateBound(result_point, line.GetEndPoint(0)).Length;
+            double secondPartLocation = Autodesk.Revit.DB.Line.CreateBound(result_point, line.GetEndPoint(1)).Length;
             // A point lies on the segment exactly when its distances to both ends add up to the
             // segment length. For length 10, a point 4 from one end and 6 from the other passes; 4
             // and 8 fails.
@@ -437,41 +430,37 @@ namespace ZenveRix
 
             XYZ plus_norm = plane.Origin + plane.Normal;
             Autodesk.Revit.DB.Line lineNN = Autodesk.Revit.DB.Line.CreateBound(line.GetEndPoint(0), plus_norm);
-            XYZ planeOriginPlus = plane.Origin + plane.Normal;
 
-            XYZ lineDirectionPlus = (lineNN.GetEndPoint(0) - planeOriginPlus).Normalize();
+            XYZ lineDirectionPlus = (lineNN.GetEndPoint(0) - plus_norm).Normalize();
 
-            if ((Double)((plane.Normal).DotProduct(lineDirectionPlus)) == 0)
+            if (plane.Normal.DotProduct(lineDirectionPlus) == 0)
             {
                 return null;
             }
             else
             {
-                double protoNumarator = ((plane.Normal).DotProduct(plane.Origin)) - ((plane.Normal).DotProduct(planeOriginPlus));
+                double protoNumarator = ((plane.Normal).DotProduct(plane.Origin)) - ((plane.Normal).DotProduct(plus_norm));
                 double protoDenumarator = ((plane.Normal).DotProduct(lineDirectionPlus));
                 double protoLineParam = protoNumarator / protoDenumarator;
-                XYZ protoResult = planeOriginPlus + (protoLineParam * (lineDirectionPlus));
-                XYZ resultSecondILD = protoResult;
+                XYZ protoResult = plus_norm + (protoLineParam * (lineDirectionPlus));
 
                 double lengthOrigin = lineNN.Length;
-                double firstPartLengthOrigin = Autodesk.Revit.DB.Line.CreateBound(resultSecondILD, lineNN.GetEndPoint(0)).Length;
-                double secondPartLengthOrigin = Autodesk.Revit.DB.Line.CreateBound(resultSecondILD, planeOriginPlus).Length;
+                double firstPartLengthOrigin = Autodesk.Revit.DB.Line.CreateBound(protoResult, lineNN.GetEndPoint(0)).Length;
+                double secondPartLengthOrigin = Autodesk.Revit.DB.Line.CreateBound(protoResult, plus_norm).Length;
                 if (Math.Round(lengthOrigin, 10) == Math.Round(secondPartLengthOrigin + firstPartLengthOrigin, 10))
                     return result_point;
             }
 
-            result_point = null;
-            return result_point;
+            return null;
         }
 
         public void DrawInsol(Autodesk.Revit.DB.Face face, IDictionary<UV, double> qInsols)
         {
             try
             {
-                SpatialFieldManager manager = sfm;
                 // One spatial field primitive is added per face; sfm and schemaIndex must already
                 // be set by DrawInsolFaces or OpenDiagrammData.
-                int idx = manager.AddSpatialFieldPrimitive(face.Reference);
+                int idx = sfm.AddSpatialFieldPrimitive(face.Reference);
                 IList<UV> UVList = new List<UV>();
                 IList<ValueAtPoint> values = new List<ValueAtPoint>();
                 // Each UV point carries one value, matching the single measurement the manager was
@@ -546,57 +535,50 @@ namespace ZenveRix
             PlanarFace face = selectAnalyseFace.face;
 
             // The pink marker is a square set on its corners, with a half-diagonal of draw_radius
-            // / 512, extruded by draw_radius * 0.001953125, which also equals draw_radius / 512.
-            // With draw_radius = 50 both are about 0.098.
-            XYZ coord2 = face.XVector * this.draw_radius / 512.0;
-            XYZ value = face.YVector * this.draw_radius / 512.0;
-            XYZ p2 = offset + value;
-            XYZ xyz2 = offset + coord2;
+            // / 512, extruded by draw_radius / 512 as well. With draw_radius = 50 both are about
+            // 0.098.
+            XYZ halfX = face.XVector * this.draw_radius / 512.0;
+            XYZ halfY = face.YVector * this.draw_radius / 512.0;
+            XYZ p2 = offset + halfY;
+            XYZ xyz2 = offset + halfX;
             // The four edges run +X to +Y, +Y to -X, -X to -Y and -Y to +X, so each starts where
             // the previous one ends, as CurveLoop.Create requires.
             list.Add(Autodesk.Revit.DB.Line.CreateBound(xyz2, p2));
-            xyz2 = offset.Subtract(coord2);
-            p2 = offset + value;
+            xyz2 = offset.Subtract(halfX);
+            p2 = offset + halfY;
             list.Add(Autodesk.Revit.DB.Line.CreateBound(p2, xyz2));
-            xyz2 = offset.Subtract(value);
-            p2 = offset.Subtract(coord2);
+            xyz2 = offset.Subtract(halfY);
+            p2 = offset.Subtract(halfX);
             list.Add(Autodesk.Revit.DB.Line.CreateBound(p2, xyz2));
-            xyz2 = offset + coord2;
-            p2 = offset.Subtract(value);
+            xyz2 = offset + halfX;
+            p2 = offset.Subtract(halfY);
             list.Add(Autodesk.Revit.DB.Line.CreateBound(p2, xyz2));
             CurveLoop loop = CurveLoop.Create(list);
             List<CurveLoop> curveLoops = new List<CurveLoop>();
             curveLoops.Add(loop);
-            IList<GeometryObject> list2 = new List<GeometryObject>();
-            double value2 = this.draw_radius * 0.001953125;
-            XYZ xyz = face.FaceNormal;
-            Solid item = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, xyz, value2);
-            list2.Add(item);
-            ElementId e = CreateElement(list2);
+            IList<GeometryObject> markerGeometry = new List<GeometryObject>();
+            Solid item = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, face.FaceNormal, this.draw_radius / 512.0);
+            markerGeometry.Add(item);
+            ElementId e = CreateElement(markerGeometry);
             doc.ActiveView.SetElementOverrides(e, color_pink);
             List<ElementId> result = new List<ElementId>();
             Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, offset);
             SketchPlane sketchPlane = SketchPlane.Create(doc, plane);
-            XYZ xyz3 = new XYZ(0.0, -1.0, 0.0);
             // The -Y ray ends in a small square whose corners sit ±0.01 * draw_radius from its
             // tip; with draw_radius = 50 that is ±0.5.
-            xyz3 = (offset + xyz3 * this.draw_radius);
-            Autodesk.Revit.DB.Line curve = Autodesk.Revit.DB.Line.CreateBound(offset, xyz3);
+            XYZ south = offset - XYZ.BasisY * this.draw_radius;
+            Autodesk.Revit.DB.Line curve = Autodesk.Revit.DB.Line.CreateBound(offset, south);
             ModelLine modelLine = doc.Create.NewModelCurve(curve, sketchPlane) as ModelLine;
             doc.ActiveView.SetElementOverrides(modelLine.Id, color_darkgreen);
             result.Add(modelLine.Id);
-            double radius1 = this.draw_radius;
             XYZ coord = new XYZ(0.01, 0.01, 0.0);
-            XYZ origin = xyz3 + coord * radius1;
-            double radius2 = this.draw_radius;
+            XYZ origin = south + coord * this.draw_radius;
             coord = new XYZ(0.01, -0.01, 0.0);
-            XYZ origin2 = xyz3 + coord * radius2;
-            double radius3 = this.draw_radius;
+            XYZ origin2 = south + coord * this.draw_radius;
             coord = new XYZ(-0.01, -0.01, 0.0);
-            XYZ origin3 = xyz3 + coord * radius3;
-            double radius4 = this.draw_radius;
+            XYZ origin3 = south + coord * this.draw_radius;
             coord = new XYZ(-0.01, 0.01, 0.0);
-            XYZ origin4 = xyz3 + coord * radius4;
+            XYZ origin4 = south + coord * this.draw_radius;
             Autodesk.Revit.DB.Line curve_t = Autodesk.Revit.DB.Line.CreateBound(origin, origin2);
             ModelLine modelLine_t = doc.Create.NewModelCurve(curve_t, sketchPlane) as ModelLine;
             doc.ActiveView.SetElementOverrides(modelLine_t.Id, color_darkgreen);
@@ -613,27 +595,21 @@ namespace ZenveRix
             ModelLine modelLine_t4 = doc.Create.NewModelCurve(curve_t4, sketchPlane) as ModelLine;
             doc.ActiveView.SetElementOverrides(modelLine_t4.Id, color_darkgreen);
             result.Add(modelLine_t4.Id);
-            double radiusNorth = this.draw_radius;
-            XYZ xyz4 = new XYZ(0.0, 1.0, 0.0);
-            Autodesk.Revit.DB.Line curve2 = Autodesk.Revit.DB.Line.CreateBound(offset, offset + xyz4 * radiusNorth);
+            Autodesk.Revit.DB.Line curve2 = Autodesk.Revit.DB.Line.CreateBound(offset, offset + XYZ.BasisY * this.draw_radius);
             ModelLine modelLine2 = doc.Create.NewModelCurve(curve2, sketchPlane) as ModelLine;
             doc.ActiveView.SetElementOverrides(modelLine2.Id, color_darkgreen);
             result.Add(modelLine2.Id);
-            double radiusEast = this.draw_radius;
-            XYZ coord2_1 = new XYZ(1.0, 0.0, 0.0);
-            Autodesk.Revit.DB.Line curve3 = Autodesk.Revit.DB.Line.CreateBound(offset, offset + coord2_1 * radiusEast);
+            Autodesk.Revit.DB.Line curve3 = Autodesk.Revit.DB.Line.CreateBound(offset, offset + XYZ.BasisX * this.draw_radius);
             ModelLine modelLine3 = doc.Create.NewModelCurve(curve3, sketchPlane) as ModelLine;
             doc.ActiveView.SetElementOverrides(modelLine3.Id, color_darkgreen);
             result.Add(modelLine3.Id);
-            double num = this.draw_radius;
-            XYZ coord3 = new XYZ(-1.0, 0.0, 0.0);
-            Autodesk.Revit.DB.Line curve4 = Autodesk.Revit.DB.Line.CreateBound(offset, offset + coord3 * num);
+            Autodesk.Revit.DB.Line curve4 = Autodesk.Revit.DB.Line.CreateBound(offset, offset - XYZ.BasisX * this.draw_radius);
             ModelLine modelLine4 = doc.Create.NewModelCurve(curve4, sketchPlane) as ModelLine;
             doc.ActiveView.SetElementOverrides(modelLine4.Id, color_darkgreen);
             result.Add(modelLine4.Id);
-            // 6.2831853071795862 is 2π, so this is a full circle at 0.9 of draw_radius, lying on
-            // the horizontal plane through the picked point.
-            Autodesk.Revit.DB.Arc curve5 = Autodesk.Revit.DB.Arc.Create(plane, this.draw_radius * 0.9, 0.0, 6.2831853071795862);
+            // A full circle at 0.9 of draw_radius, lying on the horizontal plane through the
+            // picked point.
+            Autodesk.Revit.DB.Arc curve5 = Autodesk.Revit.DB.Arc.Create(plane, this.draw_radius * 0.9, 0.0, 2 * Math.PI);
             ModelArc modelArc = doc.Create.NewModelCurve(curve5, sketchPlane) as ModelArc;
             doc.ActiveView.SetElementOverrides(modelArc.Id, color_darkgreen);
             result.Add(modelArc.Id);
@@ -672,21 +648,21 @@ namespace ZenveRix
             ids.Add(curve2.Id);
             // The marker solids are not in the returned list. They are removed later because
             // CreateElement names them with the temporary marker.
-            Solid smalsph7 = GeomUtils.CreateSphere(face.Evaluate(new UV(0, 0)), 0.1);
+            Solid originSphere = GeomUtils.CreateSphere(face.Evaluate(new UV(0, 0)), 0.1);
             ge.Clear();
-            ge.Add(smalsph7);
-            ElementId smalsph7_elementId = CreateElement(ge);
-            doc.ActiveView.SetElementOverrides(smalsph7_elementId, color_red);
-            Solid bigarc1 = GeomUtils.CreateArrowHead(p2, p2.Subtract(p1), 0.5, 1);
+            ge.Add(originSphere);
+            ElementId originSphere_elementId = CreateElement(ge);
+            doc.ActiveView.SetElementOverrides(originSphere_elementId, color_red);
+            Solid arrowU = GeomUtils.CreateArrowHead(p2, p2.Subtract(p1), 0.5, 1);
             ge.Clear();
-            ge.Add(bigarc1);
-            ElementId bigarc1_elementId = CreateElement(ge);
-            doc.ActiveView.SetElementOverrides(bigarc1_elementId, color_red);
-            Solid bigarc2 = GeomUtils.CreateArrowHead(p3, p3.Subtract(p1), 0.5, 1);
+            ge.Add(arrowU);
+            ElementId arrowU_elementId = CreateElement(ge);
+            doc.ActiveView.SetElementOverrides(arrowU_elementId, color_red);
+            Solid arrowV = GeomUtils.CreateArrowHead(p3, p3.Subtract(p1), 0.5, 1);
             ge.Clear();
-            ge.Add(bigarc2);
-            ElementId bigarc2_elementId = CreateElement(ge);
-            doc.ActiveView.SetElementOverrides(bigarc2_elementId, color_blue);
+            ge.Add(arrowV);
+            ElementId arrowV_elementId = CreateElement(ge);
+            doc.ActiveView.SetElementOverrides(arrowV_elementId, color_blue);
             GC.KeepAlive(this);
             return ids;
         }
@@ -740,8 +716,7 @@ namespace ZenveRix
                         ElementId lineId = CreateLine(Autodesk.Revit.DB.Line.CreateBound(sector.sectorArc[i - 1], sector.sectorArc[i]));
                         doc.ActiveView.SetElementOverrides(lineId, color);
                         result.Add(lineId);
-                        List<XYZ> sectorArc = sector.sectorArc;
-                        Autodesk.Revit.DB.Line KoordLine = Autodesk.Revit.DB.Line.CreateBound(new XYZ(sectorArc[i - 1].X, sectorArc[i - 1].Y, center.Z), new XYZ(sectorArc[i].X, sectorArc[i].Y, center.Z)); //сетка
+                        Autodesk.Revit.DB.Line KoordLine = Autodesk.Revit.DB.Line.CreateBound(new XYZ(sector.sectorArc[i - 1].X, sector.sectorArc[i - 1].Y, center.Z), new XYZ(sector.sectorArc[i].X, sector.sectorArc[i].Y, center.Z)); //сетка
                         result.Add(CreateLine(KoordLine));
                         curveList.Add(Autodesk.Revit.DB.Line.CreateBound(sector.sectorArc[i], center));
                         IList<GeometryObject> geometri = new List<GeometryObject>();
@@ -753,8 +728,7 @@ namespace ZenveRix
                         curveList.Clear();
                         // Each wedge is closed and extruded, then the loop restarts from centre to
                         // the current point, so neighbouring wedges share that edge.
-                        List<XYZ> sectorArc2 = sector.sectorArc;
-                        curveList.Add(Autodesk.Revit.DB.Line.CreateBound(center, sectorArc2[i]));
+                        curveList.Add(Autodesk.Revit.DB.Line.CreateBound(center, sector.sectorArc[i]));
                     }
                 }
             }
@@ -762,10 +736,9 @@ namespace ZenveRix
             // The custom "hh" format shows only the hours component without days, so a span of 25
             // h prints as 01:00:00.
             string time2str = sector.GetLength().ToString("hh\\:mm\\:ss");
-            List<XYZ> sectorArc3 = sector.sectorArc;
             // The label needs at least two arc points, because with one point the index Count / 2
             // - 1 is -1.
-            XYZ vector = sector.sectorArc[sectorArc3.Count / 2 - 1];
+            XYZ vector = sector.sectorArc[sector.sectorArc.Count / 2 - 1];
             XYZ direction;
             XYZ textLoc;
             // With an even count the label sits halfway between the two middle points; with 6
@@ -773,17 +746,13 @@ namespace ZenveRix
             // and is oriented from item 1 toward item 3.
             if ((sector.sectorArc.Count & 1) == 0)
             {
-                List<XYZ> sectorArc4 = sector.sectorArc;
-                direction = sectorArc4[sectorArc4.Count / 2];
+                direction = sector.sectorArc[sector.sectorArc.Count / 2];
                 textLoc = (vector + (direction - vector) / 2);
             }
             else
             {
-                List<XYZ> sectorArc5 = sector.sectorArc;
-                XYZ xyz = sectorArc5[sectorArc5.Count / 2 + 1];
-                sectorArc5 = sector.sectorArc;
-                textLoc = sectorArc5[sectorArc5.Count / 2];
-                direction = xyz;
+                direction = sector.sectorArc[sector.sectorArc.Count / 2 + 1];
+                textLoc = sector.sectorArc[sector.sectorArc.Count / 2];
             }
             XYZ txt_dicerction = textLoc.Subtract(center);
             XYZ subDirection = -txt_dicerction.CrossProduct(txt_dicerction.CrossProduct(direction.Subtract(vector)));
@@ -792,14 +761,12 @@ namespace ZenveRix
             // direction.
             AddNewTextNote(textLoc + txt_dicerction.Normalize() * 6, subDirection, txt_dicerction, time2str, 1);
 
-            List<XYZ> sectorArc6 = sector.sectorArc;
-            ElementId closeLine = CreateLine(Autodesk.Revit.DB.Line.CreateBound(sectorArc6[sectorArc6.Count - 1], center));
+            ElementId closeLine = CreateLine(Autodesk.Revit.DB.Line.CreateBound(sector.sectorArc[sector.sectorArc.Count - 1], center));
             doc.ActiveView.SetElementOverrides(closeLine, color);
             result.Add(closeLine);
             if (writeBeginAndEndTime)
             {
-                List<XYZ> sectorArc7 = sector.sectorArc;
-                XYZ compass = sectorArc7[sectorArc7.Count - 1].Subtract(center);
+                XYZ compass = sector.sectorArc[sector.sectorArc.Count - 1].Subtract(center);
                 this.AddNewTextNote(compass.Normalize() + sector.sectorArc.Last(), -compass.CrossProduct(compass.CrossProduct(sector.sectorArc[sector.sectorArc.Count - 1] - sector.sectorArc[sector.sectorArc.Count - 2])), compass, sector.endStr, 1);
             }
             // The wedge solids are hidden in other views but are not returned, so they stay out of
@@ -824,9 +791,8 @@ namespace ZenveRix
 
             if (text_line.Keys.Count > 0)
             {
-                Group textG = doc.Create.NewGroup(text_line.Keys);
-                textGroup = textG;
-                textG.GroupType.Name = "alviria_insolation_temp_text";
+                textGroup = doc.Create.NewGroup(text_line.Keys);
+                textGroup.GroupType.Name = "alviria_insolation_temp_text";
 
                 // The text ids are appended to the caller's list after the main group is made.
                 // They therefore stay out of that group but are still hidden in other views.
@@ -883,14 +849,14 @@ namespace ZenveRix
                     continue;
 
                 bool isAdd = false;
-                IEnumerator<GeometryObject> enumerator1 = geometryElement.GetEnumerator();
-                while (enumerator1.MoveNext())
+                IEnumerator<GeometryObject> geometryEnumerator = geometryElement.GetEnumerator();
+                while (geometryEnumerator.MoveNext())
                 {
-                    GeometryObject geometryObject1 = enumerator1.Current;
+                    GeometryObject geometryItem = geometryEnumerator.Current;
 
-                    if (geometryObject1.GetType() == typeof(PlanarFace))
+                    if (geometryItem.GetType() == typeof(PlanarFace))
                     {
-                        PlanarFace face = (PlanarFace)geometryObject1;
+                        PlanarFace face = (PlanarFace)geometryItem;
 
                         // faces and faces_elementid are kept parallel, with one owner id per face
                         // at the same index. diagrammDATA keys and faceCycle rely on that order.
@@ -898,17 +864,16 @@ namespace ZenveRix
                         faces_elementid.Add(element.Id);
                         isAdd = true;
                     }
-                    else if (geometryObject1.GetType() == typeof(Solid))
+                    else if (geometryItem.GetType() == typeof(Solid))
                     {
-                        Solid item = geometryObject1 as Solid;
-                        string overmind = "alviria_insolation_temp";
-                        if (element.Name == overmind)
+                        Solid item = geometryItem as Solid;
+                        if (element.Name == "alviria_insolation_temp")
                             continue;
-                        foreach (Face face1 in item.Faces)
+                        foreach (Face solidFace in item.Faces)
                         {
-                            if (face1.GetType() == typeof(PlanarFace))
+                            if (solidFace.GetType() == typeof(PlanarFace))
                             {
-                                PlanarFace face = (PlanarFace)face1;
+                                PlanarFace face = (PlanarFace)solidFace;
 
                                 faces.Add(face);
                                 faces_elementid.Add(element.Id);
@@ -1228,17 +1193,17 @@ namespace ZenveRix
                         if (directS.GetType() == typeof(DirectShape))
                         {
                             DirectShape directShape = (DirectShape)directS;
-                            ElementId parentElidd = AnalyticalObjectEntityManager.GetParent(directShape);
-                            if (parentElidd != null)
+                            ElementId parentId = AnalyticalObjectEntityManager.GetParent(directShape);
+                            if (parentId != null)
                             {
-                                Element IsParent = doc.GetElement(parentElidd);
-                                if (IsParent != null)
+                                Element parentElement = doc.GetElement(parentId);
+                                if (parentElement != null)
                                 {
                                     // The analytical parent must be a FamilyInstance hosted by a
                                     // Wall; any other element fails these casts.
-                                    FamilyInstance families = (FamilyInstance)IsParent;
-                                    Wall wall = (Wall)families.Host;
-                                    FamilySymbol symbol = families.Symbol;
+                                    FamilyInstance windowInstance = (FamilyInstance)parentElement;
+                                    Wall wall = (Wall)windowInstance.Host;
+                                    FamilySymbol symbol = windowInstance.Symbol;
                                     PlanarFace counting_face = null;
                                     PlanarFace searching_face = null;
                                     selectAnalyseFace.connected_face.Clear();
@@ -1256,8 +1221,8 @@ namespace ZenveRix
                                         {
                                             if (anyBuildingElement.GetType() == typeof(DirectShape))
                                             {
-                                                ElementId elementid2 = AnalyticalObjectEntityManager.GetParent((DirectShape)anyBuildingElement);
-                                                if (parentElidd == elementid2)
+                                                ElementId anyParentId = AnalyticalObjectEntityManager.GetParent((DirectShape)anyBuildingElement);
+                                                if (parentId == anyParentId)
                                                 {
                                                     PlanarFace anyFace = buildingsfaces[i];
                                                     // The window face whose normal equals the wall
@@ -1272,7 +1237,7 @@ namespace ZenveRix
                                                             selectAnalyseFace.connected_face.Add(anyFace);
                                                     }
                                                 }
-                                                else if (wall.Id == elementid2)
+                                                else if (wall.Id == anyParentId)
                                                 {
                                                     PlanarFace anyFace = buildingsfaces[i];
                                                     // The wall face on either side of the wall is kept
@@ -1294,9 +1259,8 @@ namespace ZenveRix
                                     // The window centre is the middle of its bounding box in the
                                     // active view. GetDistanse may move it through the ref
                                     // parameter before it is stored.
-                                    BoundingBoxXYZ box = IsParent.get_BoundingBox(doc.ActiveView);
-                                    XYZ max = box.Max;
-                                    center = (box.Min + max) / 2;
+                                    BoundingBoxXYZ box = parentElement.get_BoundingBox(doc.ActiveView);
+                                    center = (box.Min + box.Max) / 2;
 
                                     bool d_remember = false;
                                     // Document.EditFamily, which GetPlaneOfGlassInside calls,
@@ -1310,10 +1274,9 @@ namespace ZenveRix
                                         d_remember = true;
                                     }
 
-                                    double wall_w = wall.Width;
-                                    Plane glassPlane = GetPlaneOfGlassInside(families);
+                                    Plane glassPlane = GetPlaneOfGlassInside(windowInstance);
 
-                                    *d = GetDistanse(searching_face, glassPlane, wall_w, ref center);
+                                    *d = GetDistanse(searching_face, glassPlane, wall.Width, ref center);
 
                                     if (d_remember)
                                     {
@@ -1506,13 +1469,11 @@ namespace ZenveRix
                     PlanarFace geometryPlanarFace = (PlanarFace)geometryObject;
 
                     BoundingBoxUV boundUV = geometryPlanarFace.GetBoundingBox();
-                    UV point = boundUV.Max;
                     // The analysis point is the face point at the centre of its UV bounding box.
-                    UV half = (boundUV.Min + point) / 2;
-                    XYZ vector = geometryPlanarFace.Evaluate(half);
+                    XYZ faceCenter = geometryPlanarFace.Evaluate((boundUV.Min + boundUV.Max) / 2);
                     selectAnalyseFace = new SelectFacePointInfo();
                     selectAnalyseFace.face = geometryPlanarFace;
-                    selectAnalyseFace.point = vector;
+                    selectAnalyseFace.point = faceCenter;
                     // For a linked pick this stores the id of the element picked in the host, not
                     // of the element in the link.
                     selectAnalyseFace.id = pickedElement.Id;
@@ -1553,8 +1514,8 @@ namespace ZenveRix
 
                 if (geometryObject != null && geometryObject.GetType() == typeof(PlanarFace))
                 {
-                    PlanarFace geometryPlanarFace2 = (PlanarFace)geometryObject;
-                    Autodesk.Revit.DB.Plane plane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(geometryPlanarFace2.FaceNormal, geometryPlanarFace2.Origin);
+                    PlanarFace geometryPlanarFace = (PlanarFace)geometryObject;
+                    Autodesk.Revit.DB.Plane plane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(geometryPlanarFace.FaceNormal, geometryPlanarFace.Origin);
 
                     t = new Transaction(doc);
                     // The work plane is set only to allow picking in 3D. Rolling back removes the
@@ -1570,7 +1531,7 @@ namespace ZenveRix
                     // back either way.
                     try
                     {
-                        while (!GeomUtils.IsPointOnFace(geometryPlanarFace2, xyz))
+                        while (!GeomUtils.IsPointOnFace(geometryPlanarFace, xyz))
                         {
                             xyz = uiapp.ActiveUIDocument.Selection.PickPoint(ObjectSnapTypes.WorkPlaneGrid, "Please pick a point on the plane defined by the selected face");
                         }
@@ -1580,7 +1541,7 @@ namespace ZenveRix
                         t.RollBack();
                     }
                     selectAnalyseFace = new SelectFacePointInfo();
-                    selectAnalyseFace.face = geometryPlanarFace2;
+                    selectAnalyseFace.face = geometryPlanarFace;
                     selectAnalyseFace.point = xyz;
                     // Here the id is the element the face belongs to, which for a linked pick is
                     // an element of the linked document.
@@ -1619,9 +1580,8 @@ namespace ZenveRix
             t.Start();
 
             Dictionary<ElementId, XYZ> new_text_line = new Dictionary<ElementId, XYZ>();
-            Transform identity = Transform.Identity;
             double size_scale = info_panel.GetFontSizeKoef();
-            Transform scale = (identity.ScaleBasis(size_scale));
+            Transform scale = Transform.Identity.ScaleBasis(size_scale);
             foreach (KeyValuePair<ElementId, XYZ> line_key in this.text_line)
             {
                 Element element = doc.GetElement(line_key.Key);
@@ -1672,10 +1632,9 @@ namespace ZenveRix
                         // its turn comes, so it is looked up again.
                         if (doc.GetElement(item) != null)
                         {
-                            string del = "alviria_insolation_temp";
                             // Contains rather than equality, so both the "_temp" and the
                             // "_temp_text" group types are deleted.
-                            if (doc.GetElement(item).Name.Contains(del))
+                            if (doc.GetElement(item).Name.Contains("alviria_insolation_temp"))
                             {
                                 doc.Delete(item);
                             }
@@ -1691,8 +1650,7 @@ namespace ZenveRix
                         ElementId item = enumerator.Current;
                         if (doc.GetElement(item) != null)
                         {
-                            string del = "alviria_insolation_temp";
-                            if (doc.GetElement(item).Name.Contains(del))
+                            if (doc.GetElement(item).Name.Contains("alviria_insolation_temp"))
                             {
                                 doc.Delete(item);
                             }
@@ -1725,19 +1683,16 @@ namespace ZenveRix
 
                 t.Commit();
 
-                TimeSpan ctime = new TimeSpan(0);
-                TimeSpan atime = new TimeSpan(0);
-                TimeSpan time = atime;
                 // The panel counters are reset whenever the transaction started, even if there was
                 // no diagram to delete.
-                info_panel.SetInfo_Diagramm(0, 0, 0, 0, time, ctime);
+                info_panel.SetInfo_Diagramm(0, 0, 0, 0, TimeSpan.Zero, TimeSpan.Zero);
                 info_panel.SetInfo_Analys(0, 0, 0, 0);
             }
         }
 
         public void DrawInsolFaces()
         {
-            IEnumerator<int> enumerator1;
+            IEnumerator<int> resultEnumerator;
 
             int qO = 0;
             IList<PlanarFace> selFaces = null;
@@ -1761,20 +1716,19 @@ namespace ZenveRix
 
             // Reuses the view's result manager if there is one, otherwise creates one with a
             // single measurement per point.
-            SpatialFieldManager pFFSManager = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(doc.ActiveView);
-            sfm = pFFSManager;
-            if (pFFSManager == null)
+            sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(doc.ActiveView);
+            if (sfm == null)
                 sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(doc.ActiveView, 1);
             string string_resSchema = "Продолжительность инсоляции";
             IList<int> results = sfm.GetRegisteredResults();
             schemaIndex = -1;
             // The result schema is looked up by name so that repeated runs reuse one index instead
             // of registering duplicates.
-            using (enumerator1 = results.GetEnumerator())
+            using (resultEnumerator = results.GetEnumerator())
             {
-                while (enumerator1.MoveNext())
+                while (resultEnumerator.MoveNext())
                 {
-                    int idx = enumerator1.Current;
+                    int idx = resultEnumerator.Current;
                     if (sfm.GetResultSchema(idx).Name == string_resSchema)
                     {
                         schemaIndex = idx;
@@ -1937,7 +1891,7 @@ namespace ZenveRix
             {
                 pickedRef = selection.PickObjects(ObjectType.Element, new NoTempPickObjectFilter(), "Выберите объекты", pickedRefSelectedElements);
                 id_remember = new List<ElementId>();
-                using (enumer = (pickedRef).GetEnumerator())
+                using (enumer = pickedRef.GetEnumerator())
                 {
                     while (enumer.MoveNext())
                     {
@@ -2092,9 +2046,7 @@ namespace ZenveRix
                 str = envelope.Name;
             info_panel.UpdateModelInfo(str, creationDateTime);
 
-            TimeSpan timeSpanZero = new TimeSpan(0L);
-            TimeSpan timeSpan = timeSpanZero;
-            info_panel.SetTime(timeSpan, 0);
+            info_panel.SetTime(TimeSpan.Zero, 0);
             int qO = 0;
 
             double value = info_panel.GetGreedStep();
@@ -2105,13 +2057,10 @@ namespace ZenveRix
 
             int q_lines = CalcQLines();
             // q_lines / 300 is integer division: 650 lines give 2, and fewer than 300 lines give
-            // 0, so row is 0 then.
-            int row = GetQGreedPoints(value, faces) * (q_lines / 300);
+            // 0, so rays is 0 then.
+            int rays = GetQGreedPoints(value, faces) * (q_lines / 300);
 
-            int points = faces.Count;
-
-            int faceCount = qEl;
-            info_panel.SetInfo_Scene(faceCount, points, row);
+            info_panel.SetInfo_Scene(qEl, faces.Count, rays);
 
             if (calcul_face == null)
                 calcul_face = new List<PlanarFace>();
@@ -2119,10 +2068,9 @@ namespace ZenveRix
 
             // Predicted milliseconds = COMPCHARACTER * lines * grid points, rounded up. Example:
             // 0.02 * 300 * 1000 = 6000 ms, which the panel shows as 6 s.
-            double lll = Math.Ceiling(COMPCHARACTER * q_lines * result);
+            double predictedMilliseconds = Math.Ceiling(COMPCHARACTER * q_lines * result);
 
-            TimeSpan time2 = TimeSpan.FromMilliseconds(lll);
-            info_panel.SetTime(time2, 0);
+            info_panel.SetTime(TimeSpan.FromMilliseconds(predictedMilliseconds), 0);
         }
 
         public void SaveDiagrammData()
@@ -2196,12 +2144,12 @@ namespace ZenveRix
             string string_resSchema = "Продолжительность инсоляции";
             IList<int> results = sfm.GetRegisteredResults();
             schemaIndex = -1;
-            IEnumerator<int> enumerator1;
-            using (enumerator1 = results.GetEnumerator())
+            IEnumerator<int> resultEnumerator;
+            using (resultEnumerator = results.GetEnumerator())
             {
-                while (enumerator1.MoveNext())
+                while (resultEnumerator.MoveNext())
                 {
-                    int idx = enumerator1.Current;
+                    int idx = resultEnumerator.Current;
                     if (sfm.GetResultSchema(idx).Name == string_resSchema)
                     {
                         schemaIndex = idx;
@@ -2221,42 +2169,25 @@ namespace ZenveRix
             // Each key is a position in faces recorded when the data was saved. The view must
             // yield the same faces in the same order, because a key at or beyond faces.Count
             // throws.
-            foreach (KeyValuePair<int, IDictionary<UV, double>> nn in diagrammDATA)
-            {
-                IDictionary<UV, double> kd = nn.Value;
-                PlanarFace face = faces[nn.Key];
-                DrawInsol(face, kd);
-            }
+            foreach (KeyValuePair<int, IDictionary<UV, double>> faceValues in diagrammDATA)
+                DrawInsol(faces[faceValues.Key], faceValues.Value);
             info_panel.SetDate(param.date);
             info_panel.SetWindowType((Wnd_type)param.type_wnd);
             info_panel.SetFontSize(param.font_size);
             info_panel.SetMinEdge(param.min_edge);
-            // Indices follow the write order in SaveDiagrammData, from 0 for B to 11 for Tb. The
-            // setter, not the local variable name, shows which size each index holds.
-            double tb = param.param_wnd[0];
-            info_panel.SetB(tb);
-            double param_wnd = param.param_wnd[1];
-            info_panel.SetH(param_wnd);
-            double tl = param.param_wnd[2];
-            info_panel.SetD(tl);
-            double tr = param.param_wnd[3];
-            info_panel.SetTh(tr);
-            double pl = param.param_wnd[4];
-            info_panel.SetBl(pl);
-            double pr = param.param_wnd[5];
-            info_panel.SetBr(pr);
-            double tw = param.param_wnd[6];
-            info_panel.SetTl(tw);
-            double v = param.param_wnd[7];
-            info_panel.SetTr(v);
-            double s = param.param_wnd[8];
-            info_panel.SetPl(s);
-            double r = param.param_wnd[9];
-            info_panel.SetPr(r);
-            double q = param.param_wnd[10];
-            info_panel.SetTw(q);
-            double w = param.param_wnd[11];
-            info_panel.SetTb(w);
+            // Indices follow the write order in SaveDiagrammData, from 0 for B to 11 for Tb.
+            info_panel.SetB(param.param_wnd[0]);
+            info_panel.SetH(param.param_wnd[1]);
+            info_panel.SetD(param.param_wnd[2]);
+            info_panel.SetTh(param.param_wnd[3]);
+            info_panel.SetBl(param.param_wnd[4]);
+            info_panel.SetBr(param.param_wnd[5]);
+            info_panel.SetTl(param.param_wnd[6]);
+            info_panel.SetTr(param.param_wnd[7]);
+            info_panel.SetPl(param.param_wnd[8]);
+            info_panel.SetPr(param.param_wnd[9]);
+            info_panel.SetTw(param.param_wnd[10]);
+            info_panel.SetTb(param.param_wnd[11]);
             info_panel.SetCalcType(param.type_calc);
             info_panel.SetGreedStep(param.step_grid);
             info_panel.SetValueType(param.type_val);
@@ -2267,7 +2198,7 @@ namespace ZenveRix
         public bool IsEntity()
         {
             DirectShapeHelper dsh = new DirectShapeHelper(doc);
-            Entity entity = doc.ActiveView.GetEntity((dsh.GetInsolationDataSchema()));
+            Entity entity = doc.ActiveView.GetEntity(dsh.GetInsolationDataSchema());
             // true only for a view that holds a valid saved-data entity.
             return entity != null && entity.IsValid();
         }
