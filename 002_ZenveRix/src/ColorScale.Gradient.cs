@@ -42,7 +42,6 @@ partial class ColorScale
             Canvas.SetLeft(l1, ret.Width);
             ret.Children.Add(l1);
         }
-        GC.KeepAlive(this);
         return ret;
     }
 }

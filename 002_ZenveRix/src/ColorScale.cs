@@ -99,7 +99,6 @@ partial class ColorScale
 
             step ++;
         }
-        GC.KeepAlive(this);
         return ret;
     }
 
@@ -178,7 +177,6 @@ partial class ColorScale
         Module1.ThinkessTextBox(ref name);
         Module1.AddToGreed(uniformGrid, 0, 0, name);
         Module1.AddToGreed(uniformGrid, 1, 0, sp);
-        GC.KeepAlive(this);
         return uniformGrid;
     }
 

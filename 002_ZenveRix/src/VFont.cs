@@ -363,7 +363,6 @@ class VFont
                         }
                     }
                 }
-                GC.KeepAlive(this);
             }
         }
     }

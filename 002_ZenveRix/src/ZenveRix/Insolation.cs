@@ -110,7 +110,6 @@ namespace ZenveRix
             // Revit resolves this class by name from the assembly, so commandAvail must name a
             // public IExternalCommandAvailability type in the ZenveRix namespace.
             btnData.AvailabilityClassName = string.Format("{0}.{1}", "ZenveRix", commandAvail);
-            GC.KeepAlive(this);
             return plugins_manager_panel.AddItem(btnData);
         }
 

@@ -613,7 +613,6 @@ namespace ZenveRix
             ModelArc modelArc = doc.Create.NewModelCurve(curve5, sketchPlane) as ModelArc;
             doc.ActiveView.SetElementOverrides(modelArc.Id, color_darkgreen);
             result.Add(modelArc.Id);
-            GC.KeepAlive(this);
             return result;
         }
 
@@ -663,7 +662,6 @@ namespace ZenveRix
             ge.Add(arrowV);
             ElementId arrowV_elementId = CreateElement(ge);
             doc.ActiveView.SetElementOverrides(arrowV_elementId, color_blue);
-            GC.KeepAlive(this);
             return ids;
         }
 
@@ -772,7 +770,6 @@ namespace ZenveRix
             // The wedge solids are hidden in other views but are not returned, so they stay out of
             // the group. The temporary name lets DeleteAllTemp remove them.
             HideFromOtherView(invise_solids);
-            GC.KeepAlive(this);
             return result;
         }
 
@@ -1034,7 +1031,6 @@ namespace ZenveRix
                 // contour is skipped.
                 if (type == Wnd_type.ExitLeftRight || type == Wnd_type.ExitLeft || type == Wnd_type.ExitRight)
                 {
-                    GC.KeepAlive(this);
                     return true;
                 }
 
@@ -1085,7 +1081,6 @@ namespace ZenveRix
                 if (type != Wnd_type.WindowDependent)
                     GeomUtils.ToList(CreateRect(SillP2, SillP3, SillTopP2, SillTopP1, ox).Faces, ref wnd_solids);
 
-                GC.KeepAlive(this);
                 return true;
             }
             return false;
@@ -1393,7 +1388,6 @@ namespace ZenveRix
             t = new Transaction(doc, "TEST");
             if (t.Start() != TransactionStatus.Started)
             {
-                GC.KeepAlive(this);
                 return;
             }
             // The view's sun and shadow display is switched off in its own committed transaction.
@@ -1401,8 +1395,6 @@ namespace ZenveRix
             t.Commit();
 
             invise_obj = new List<ElementId>();
-
-            GC.KeepAlive(this);
         }
 
         /// <summary>
@@ -1546,7 +1538,6 @@ namespace ZenveRix
                     // Here the id is the element the face belongs to, which for a linked pick is
                     // an element of the linked document.
                     selectAnalyseFace.id = element.Id;
-                    GC.KeepAlive(this);
                 }
             }
         }
