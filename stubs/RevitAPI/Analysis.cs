@@ -11,13 +11,10 @@ namespace Autodesk.Revit.DB.Analysis
         private readonly List<AnalysisResultSchema> results = new List<AnalysisResultSchema>();
         private readonly List<Reference> primitives = new List<Reference>();
 
-        private SpatialFieldManager(View view, int numberOfMeasurements) : base(view.Document)
+        private SpatialFieldManager(View view) : base(view.Document)
         {
             this.view = view;
-            NumberOfMeasurements = numberOfMeasurements;
         }
-
-        public int NumberOfMeasurements { get; }
 
         // The manager of the view, or null while the view has none.
         public static SpatialFieldManager GetSpatialFieldManager(View view)
@@ -27,7 +24,7 @@ namespace Autodesk.Revit.DB.Analysis
 
         public static SpatialFieldManager CreateSpatialFieldManager(View view, int numberOfMeasurements)
         {
-            return new SpatialFieldManager(view, numberOfMeasurements);
+            return new SpatialFieldManager(view);
         }
 
         public int RegisterResult(AnalysisResultSchema resultSchema)

@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
         GENERIC_HEIGHT
     }
 
-    public class ElementId : IComparable<ElementId>
+    public class ElementId
     {
         public ElementId(int id)
         {
@@ -32,7 +32,6 @@ namespace Autodesk.Revit.DB
 
         public static ElementId InvalidElementId => new ElementId(-1);
 
-        public int CompareTo(ElementId other) => IntegerValue.CompareTo(other.IntegerValue);
         public override bool Equals(object obj) => obj is ElementId other && other.IntegerValue == IntegerValue;
         public override int GetHashCode() => IntegerValue;
         public override string ToString() => IntegerValue.ToString();
@@ -174,14 +173,9 @@ namespace Autodesk.Revit.DB
 
     public class Level : Element
     {
-        private Level(Document document, double elevation) : base(document)
-        {
-            Elevation = elevation;
-        }
+        private Level(Document document) : base(document) { }
 
-        public double Elevation { get; set; }
-
-        public static Level Create(Document document, double elevation) => new Level(document, elevation);
+        public static Level Create(Document document, double elevation) => new Level(document);
     }
 
     public class DirectShape : Element
